@@ -23,6 +23,7 @@ using Color = SharpDX.Color;
 using PixelFormat = SharpDX.Direct2D1.PixelFormat;
 using Timer = System.Windows.Forms.Timer;
 using Size = System.Drawing.Size;
+using AlphaMode = SharpDX.Direct2D1.AlphaMode;
 
 #endregion
 
@@ -430,16 +431,16 @@ namespace ZuneFramework.Forms
                         switch (rnd.Next(4))
                         {
                             case 0:
-                                WannabeEdges[z].Red = (float)MathUtil.NextDouble(rnd, 0.07, 0.86);
+                                WannabeEdges[z].Red = (float)RandomUtil.NextDouble(rnd, 0.07, 0.86);
                                 break;
                             case 1:
-                                WannabeEdges[z].Green = (float)MathUtil.NextDouble(rnd, 0.07, 0.86);
+                                WannabeEdges[z].Green = (float)RandomUtil.NextDouble(rnd, 0.07, 0.86);
                                 break;
                             case 2:
-                                WannabeEdges[z].Blue = (float)MathUtil.NextDouble(rnd, 0.07, 0.86);
+                                WannabeEdges[z].Blue = (float)RandomUtil.NextDouble(rnd, 0.07, 0.86);
                                 break;
                             case 3:
-                                WannabeEdges[z].Alpha = (float)MathUtil.NextDouble(rnd, 0.31, 0.63);
+                                WannabeEdges[z].Alpha = (float)RandomUtil.NextDouble(rnd, 0.31, 0.63);
                                 break;
                         }
 

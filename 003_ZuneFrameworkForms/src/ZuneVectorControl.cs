@@ -214,7 +214,7 @@ namespace ZuneFramework.Forms
                         new SharpDX.Direct2D1.PixelFormat(SharpDX.DXGI.Format.Unknown, AlphaMode.Premultiplied)),
                         renderTargetProperties);
             RenderTarget2D.AntialiasMode = AntialiasMode.Aliased;
-            RenderTarget2D.TextAntialiasMode = TextAntialiasMode.Grayscale;
+            RenderTarget2D.TextAntialiasMode = SharpDX.Direct2D1.TextAntialiasMode.Grayscale;
             LegendText = new TextFormat(FactoryDWrite, "Segoe UI", 12f)
             {
                 TextAlignment = TextAlignment.Leading,
@@ -279,7 +279,7 @@ namespace ZuneFramework.Forms
                     float tay = MapDrawing.Location.Y + Height / MapDrawing.Zoom;
 
                     RectangleF rct = RectangleF.FromLTRB(mix, miy, may, tay);
-                    var points = new List<Vector2>();
+                    var points = new List<SharpDX.Mathematics.Interop.RawVector2>();
                     points.Capacity = 20000;
                     Random rndSample = new Random();
                     // Culling is applied at map, layer, shape and part level. Each level needs

@@ -334,7 +334,7 @@ namespace ZuneFramework
 					hwndRenderTargetProperties);
 				RenderTarget2D.AntialiasMode = AntialiasMode.PerPrimitive;
 
-				RenderTarget2D.TextAntialiasMode = TextAntialiasMode.Cleartype;
+				RenderTarget2D.TextAntialiasMode = SharpDX.Direct2D1.TextAntialiasMode.Cleartype;
 			}
 
 			/// <summary>
