@@ -62,10 +62,17 @@ namespace ZuneFramework.Forms
         }
 
         /// <summary>
-        /// Loads a picture file without keeping the file open; its EXIF tags stay on the bitmap.
+        /// Loads a picture file without keeping the file open; its EXIF tags stay on the bitmap. A
+        /// .yuv frame is decoded.
         /// </summary>
         public static Bitmap LoadFromFileExt(this Bitmap image, string fileName)
         {
+            if (string.Equals(Path.GetExtension(fileName), ".yuv", StringComparison.OrdinalIgnoreCase))
+                using (var yuv = new ZuneFramework.Media.YUVImage())
+                {
+                    yuv.LoadYUV(fileName);
+                    return new Bitmap(yuv.Image);
+                }
             return (Bitmap)Image.FromStream(new MemoryStream(File.ReadAllBytes(fileName)));
         }
 
