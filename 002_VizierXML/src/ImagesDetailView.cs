@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using DevExpress.XtraMap;
-using ZuneFramework.Forms.ZuneImagesGroupSlider;
+using static ZuneFramework.Forms.ZuneImagesGroupSlider;
 using ZuneFramework.Extensions;
 using System.Drawing.Imaging;
 using DevExpress.Map;
@@ -173,11 +173,12 @@ namespace Vizier_XML
                     BingMapDataProvider d = t.DataProvider as BingMapDataProvider;
                     if (d != null)
                     {
-                        // MapKind 0, 1 and 2 select Road, Hybrid and Area. Any other value leaves
-                        // the current kind unchanged.
-                        if (Vizier_XML.Properties.Settings.Default.MapKind == 0) d.Kind = BingMapKind.Road;
+                        // MapKind 0, 1 and 2 are the settings combo's satellitare, ibrida and
+                        // mappe: Area, Hybrid and Road. Any other value leaves the current kind
+                        // unchanged.
+                        if (Vizier_XML.Properties.Settings.Default.MapKind == 0) d.Kind = BingMapKind.Area;
                         if (Vizier_XML.Properties.Settings.Default.MapKind == 1) d.Kind = BingMapKind.Hybrid;
-                        if (Vizier_XML.Properties.Settings.Default.MapKind == 2) d.Kind = BingMapKind.Area;
+                        if (Vizier_XML.Properties.Settings.Default.MapKind == 2) d.Kind = BingMapKind.Road;
 
                         // The disk cache is set up only when the current DiskLimit is above zero.
                         // Once the else branch has set it to 0, this condition fails on every
@@ -546,7 +547,7 @@ namespace Vizier_XML
             }
             if (keyData == Keys.Delete)
             {
-                if (ZuneFramework.Forms.ZuneMessageBox.Show(this, "Eliminare il fotogramma ?\r\n\r\nI files non verranno cancellati dal computer, ma solamente dalla lista", "Elimina", MessageBoxButtons.YesNo, ZuneFramework.Forms.ZuneForm.MarkerKinds.Warning) == DialogResult.Yes)
+                if (ZuneFramework.Forms.ZuneMessageBox.Show(this, "Eliminare il fotogramma ?\r\n\r\nI files non verranno cancellati dal computer, ma solamente dalla lista", "Elimina", MessageBoxButtons.YesNo, ZuneFramework.Forms.ZuneForm.MarkerKinds.MessageBox) == DialogResult.Yes)
                 {
                     // The frame's pushpin is removed before the list item is deleted, while
                     // currentItem still points at it. The view then tries to step to the next

@@ -13,7 +13,6 @@ namespace Vizier_XML
     using System.Diagnostics;
     using System.IO;
     using Atp.Compression;
-    using ZuneFramework.Controls;
     using System.Xml.Serialization;
 
     public partial class ImagesFolderView : UserControl
@@ -259,14 +258,14 @@ namespace Vizier_XML
                         MainFrame.MainWindow.ProgressMinValue = 0;
                         MainFrame.MainWindow.ProgressMaxValue = items.Length;
 
-                        MigraDoc.DocumentObjectModel.Document document = new MigraDoc.DocumentObjectModel.Document();
+                        MigraDocCore.DocumentObjectModel.Document document = new MigraDocCore.DocumentObjectModel.Document();
                         document.Info.Title = "Esportazione fotogrammi Vizier_XML";
                         document.Info.Author = Environment.UserName;
-                        document.DefaultPageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
-                        document.DefaultPageSetup.LeftMargin = MigraDoc.DocumentObjectModel.Unit.FromMillimeter(5);
-                        document.DefaultPageSetup.RightMargin = MigraDoc.DocumentObjectModel.Unit.FromMillimeter(5);
-                        document.DefaultPageSetup.TopMargin = MigraDoc.DocumentObjectModel.Unit.FromMillimeter(5);
-                        document.DefaultPageSetup.BottomMargin = MigraDoc.DocumentObjectModel.Unit.FromMillimeter(38);
+                        document.DefaultPageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                        document.DefaultPageSetup.LeftMargin = MigraDocCore.DocumentObjectModel.Unit.FromMillimeter(5);
+                        document.DefaultPageSetup.RightMargin = MigraDocCore.DocumentObjectModel.Unit.FromMillimeter(5);
+                        document.DefaultPageSetup.TopMargin = MigraDocCore.DocumentObjectModel.Unit.FromMillimeter(5);
+                        document.DefaultPageSetup.BottomMargin = MigraDocCore.DocumentObjectModel.Unit.FromMillimeter(38);
                         var section = document.AddSection();
                         for (int i = 0; i < items.Length; i++)
                         {
@@ -298,7 +297,7 @@ namespace Vizier_XML
 
                         // The first argument, false, turns off Unicode text encoding. Fonts use
                         // the default embedding.
-                        MigraDoc.Rendering.PdfDocumentRenderer pdfDocumentRenderer = new MigraDoc.Rendering.PdfDocumentRenderer(false, PdfSharp.Pdf.PdfFontEmbedding.Default);
+                        MigraDocCore.Rendering.PdfDocumentRenderer pdfDocumentRenderer = new MigraDocCore.Rendering.PdfDocumentRenderer(false);
                         pdfDocumentRenderer.Document = document;
                         pdfDocumentRenderer.RenderDocument();
                         pdfDocumentRenderer.PdfDocument.Save(expFile);
@@ -336,14 +335,14 @@ namespace Vizier_XML
                         MainFrame.MainWindow.ProgressMinValue = 0;
                         MainFrame.MainWindow.ProgressMaxValue = items.Length;
 
-                        MigraDoc.DocumentObjectModel.Document document = new MigraDoc.DocumentObjectModel.Document();
+                        MigraDocCore.DocumentObjectModel.Document document = new MigraDocCore.DocumentObjectModel.Document();
                         document.Info.Title = "Esportazione fotogrammi Vizier_XML";
                         document.Info.Author = Environment.UserName;
-                        document.DefaultPageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
-                        document.DefaultPageSetup.LeftMargin = MigraDoc.DocumentObjectModel.Unit.FromMillimeter(5);
-                        document.DefaultPageSetup.RightMargin = MigraDoc.DocumentObjectModel.Unit.FromMillimeter(5);
-                        document.DefaultPageSetup.TopMargin = MigraDoc.DocumentObjectModel.Unit.FromMillimeter(5);
-                        document.DefaultPageSetup.BottomMargin = MigraDoc.DocumentObjectModel.Unit.FromMillimeter(38);
+                        document.DefaultPageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                        document.DefaultPageSetup.LeftMargin = MigraDocCore.DocumentObjectModel.Unit.FromMillimeter(5);
+                        document.DefaultPageSetup.RightMargin = MigraDocCore.DocumentObjectModel.Unit.FromMillimeter(5);
+                        document.DefaultPageSetup.TopMargin = MigraDocCore.DocumentObjectModel.Unit.FromMillimeter(5);
+                        document.DefaultPageSetup.BottomMargin = MigraDocCore.DocumentObjectModel.Unit.FromMillimeter(38);
                         var section = document.AddSection();
                         for (int i = 0; i < items.Length; i++)
                         {
@@ -368,7 +367,7 @@ namespace Vizier_XML
 
                         document.UseCmykColor = true;
 
-                        MigraDoc.Rendering.PdfDocumentRenderer pdfDocumentRenderer = new MigraDoc.Rendering.PdfDocumentRenderer(false, PdfSharp.Pdf.PdfFontEmbedding.Default);
+                        MigraDocCore.Rendering.PdfDocumentRenderer pdfDocumentRenderer = new MigraDocCore.Rendering.PdfDocumentRenderer(false);
                         pdfDocumentRenderer.Document = document;
                         pdfDocumentRenderer.RenderDocument();
                         pdfDocumentRenderer.PdfDocument.Save(expFile);
@@ -447,7 +446,7 @@ namespace Vizier_XML
         /// </summary>
         void zuneImagesGroupSlider1_RemoveImageRequest(object sender, ZuneImagesGroupSlider.ImageItem[] item)
         {
-            if (ZuneMessageBox.Show(this, "Eliminare i fotogrammi selezionati ?\r\n\r\nI files non verranno cancellati dal computer, ma solamente dalla lista", "Elimina", MessageBoxButtons.YesNo, ZuneMessageBox.MarkerKinds.Question) == DialogResult.Yes)
+            if (ZuneMessageBox.Show(this, "Eliminare i fotogrammi selezionati ?\r\n\r\nI files non verranno cancellati dal computer, ma solamente dalla lista", "Elimina", MessageBoxButtons.YesNo, ZuneMessageBox.MarkerKinds.MessageBox) == DialogResult.Yes)
             {
                 this.zuneImagesGroupSlider1.DeleteSelectedItems();
             }

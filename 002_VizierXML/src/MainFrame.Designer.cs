@@ -43,7 +43,7 @@ namespace Vizier_XML
             this.zuneMenuPanel1.Name = "zuneMenuPanel1";
             this.zuneMenuPanel1.SelectedItem = null;
             this.zuneMenuPanel1.SelectedItemIndex = -1;
-            this.zuneMenuPanel1.SelectionMode = ZuneFramework.Forms.ZuneMenuPanel.SelectMode.None;
+            this.zuneMenuPanel1.SelectionMode = ZuneFramework.Forms.ZuneMenuPanel.SelectMode.ClickItem;
             // 
             // panel1
             // 
@@ -81,7 +81,7 @@ namespace Vizier_XML
             this.zuneMenuPanel2.Name = "zuneMenuPanel2";
             this.zuneMenuPanel2.SelectedItem = null;
             this.zuneMenuPanel2.SelectedItemIndex = -1;
-            this.zuneMenuPanel2.SelectionMode = ZuneFramework.Forms.ZuneMenuPanel.SelectMode.None;
+            this.zuneMenuPanel2.SelectionMode = ZuneFramework.Forms.ZuneMenuPanel.SelectMode.ClickItem;
             // 
             // picBack
             // 
@@ -112,7 +112,7 @@ namespace Vizier_XML
             this.Controls.Add(this.linkSettings);
             this.Controls.Add(this.panelPages);
             this.Controls.Add(this.panel1);
-            this.MarkerKind = ZuneFramework.Forms.ZuneForm.MarkerKinds.Large;
+            this.MarkerKind = ZuneFramework.Forms.ZuneForm.MarkerKinds.SideBlock;
             this.Name = "MainFrame";
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
             this.panel1.ResumeLayout(false);

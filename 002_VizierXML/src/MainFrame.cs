@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using Ookii.Dialogs;
 using ZuneFramework.Forms;
-using ZuneFramework.Forms.ZuneImagesGroupSlider;
+using static ZuneFramework.Forms.ZuneImagesGroupSlider;
 
 namespace Vizier_XML
 {
@@ -324,6 +324,46 @@ namespace Vizier_XML
                         }
                     }
 
+                }
+            }
+            catch
+            {
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Returns the chosen folder ending with a separator, so that the exports can cut it off
+        /// the front of each frame's path, or null when the dialog is cancelled or anything
+        /// throws. The guid is used as in AskForZipFile.
+        /// </summary>
+        public string AskForFolder(string guid)
+        {
+            try
+            {
+                if (Program.IsWindowsXP)
+                {
+                    using (VistaFolderBrowserDialog fd = new VistaFolderBrowserDialog())
+                    {
+                        fd.Description = "Scegli la cartella";
+                        if (fd.ShowDialog() == DialogResult.OK)
+                        {
+                            return fd.SelectedPath.TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
+                        }
+                    }
+                }
+                else
+                {
+                    using (var cd = new Microsoft.WindowsAPICodePack.Dialogs.CommonOpenFileDialog())
+                    {
+                        cd.CookieIdentifier = new Guid(guid);
+                        cd.IsFolderPicker = true;
+                        cd.Title = "Scegli la cartella";
+                        if (cd.ShowDialog() == Microsoft.WindowsAPICodePack.Dialogs.CommonFileDialogResult.Ok)
+                        {
+                            return cd.FileName.TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
+                        }
+                    }
                 }
             }
             catch

@@ -51,6 +51,7 @@ namespace Vizier_XML
 			chkNoCoordsOnPic.Checked = Properties.Settings.Default.NoJpegCoords ;
 			chkNoXMLExport.Checked = Properties.Settings.Default.NoExportXML;
 			chkExportSingleZip.Checked = Properties.Settings.Default.ExportSingleZip;
+			chkShowProgressiveNr.Checked = Properties.Settings.Default.PrintProgressivePhoto;
 			FIllListLicBox ();
 			// Removing before adding keeps exactly one subscription, because LoadSettings runs
 			// again on every external settings change.
@@ -217,7 +218,7 @@ namespace Vizier_XML
 								msg += s1 + Environment.NewLine;
                             }
 							msg += "Proseguire con l'importazione ?";
-							if(ZuneMessageBox.Show(this,msg, "Importazione licenza", MessageBoxButtons.YesNo,ZuneForm.MarkerKinds.Question )== DialogResult.Yes)
+							if(ZuneMessageBox.Show(this,msg, "Importazione licenza", MessageBoxButtons.YesNo,ZuneForm.MarkerKinds.MessageBox )== DialogResult.Yes)
                             { 
 								// The original base64 text is stored, not the decoded device list.
 								Properties.Settings.Default.Licence = txt;
@@ -297,6 +298,33 @@ namespace Vizier_XML
 				btFolder.Text = Properties.Settings.Default.MapCacheFolder = s;
 				Properties.Settings.Default.Save();
 			}
+		}
+
+        /// <summary>
+        /// Returns the folder chosen for the map cache, or null when the dialog is cancelled.
+        /// </summary>
+        private string AskForFolder ()
+        {
+			if (Program.IsWindowsXP)
+			{
+				using (VistaFolderBrowserDialog fd = new VistaFolderBrowserDialog())
+				{
+					fd.Description = "Cartella cache mappe";
+					if (fd.ShowDialog() == DialogResult.OK)
+						return fd.SelectedPath;
+				}
+			}
+			else
+			{
+				using (CommonOpenFileDialog ofd = new CommonOpenFileDialog())
+				{
+					ofd.IsFolderPicker = true;
+					ofd.Title = "Cartella cache mappe";
+					if (ofd.ShowDialog() == CommonFileDialogResult.Ok)
+						return ofd.FileName;
+				}
+			}
+			return null;
 		}
 
         private void chkUseCache_CheckedChanged(object sender, EventArgs e)

@@ -44,6 +44,7 @@ namespace DevExpress.Utils
         public Font Font { get { return owner.Font; } set { owner.Font = value; } }
         public Color ForeColor { get { return owner.ForeColor; } set { owner.ForeColor = value; } }
         public Color BackColor { get { return owner.BackColor; } set { owner.BackColor = value; } }
+        public Color BackColor2 { get; set; }
     }
 }
 
@@ -132,6 +133,7 @@ namespace DevExpress.XtraEditors
 
         public LabelControl()
         {
+            AutoSize = true;
             Appearance = new AppearanceObject(this);
         }
 

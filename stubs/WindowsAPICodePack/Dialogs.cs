@@ -48,12 +48,12 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
         public string DefaultExtension { get; set; }
         public Collection<CommonFileDialogFilter> Filters { get; private set; }
 
-        public string FileName
+        public virtual string FileName
         {
             get { return dialog.FileName; }
         }
 
-        public CommonFileDialogResult ShowDialog()
+        public virtual CommonFileDialogResult ShowDialog()
         {
             dialog.Title = Title;
             dialog.DefaultExt = (DefaultExtension ?? "").TrimStart('.');
@@ -67,10 +67,31 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
         }
     }
 
+    /// <summary>With IsFolderPicker it asks for a folder, which FileName then gives.</summary>
     public class CommonOpenFileDialog : CommonFileDialog
     {
+        private string folder;
+
         public CommonOpenFileDialog() : base(new OpenFileDialog())
         {
+        }
+
+        public bool IsFolderPicker { get; set; }
+
+        public override string FileName
+        {
+            get { return IsFolderPicker ? folder : base.FileName; }
+        }
+
+        public override CommonFileDialogResult ShowDialog()
+        {
+            if (!IsFolderPicker) return base.ShowDialog();
+            using (var picker = new FolderBrowserDialog { Description = Title })
+            {
+                if (picker.ShowDialog() != DialogResult.OK) return CommonFileDialogResult.Cancel;
+                folder = picker.SelectedPath;
+                return CommonFileDialogResult.Ok;
+            }
         }
     }
 
