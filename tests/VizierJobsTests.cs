@@ -1,0 +1,235 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Vizier_XML;
+using Vizier_XML.Properties;
+using Xunit;
+using ZuneFramework.Extensions;
+using ZuneFramework.Forms;
+using static Tests.ZuneImagesGroupSliderTests;
+
+namespace Tests
+{
+    // The frame jobs as the program joins them: MainFrame, its list page and its detail page.
+    public class VizierJobsTests : IDisposable
+    {
+        private readonly MainFrame main;
+        private readonly string folder;
+
+        public VizierJobsTests()
+        {
+            Settings.Default.Reset();
+            folder = MapTests.NewFolder() + Path.DirectorySeparatorChar;
+            Frames.Write(Path.Combine(folder, "1.yuv"), "SN1", 1, width: 64, height: 48);
+            Frames.Write(Path.Combine(folder, "sub", "2.yuv"), "SN1", 2, width: 64, height: 48, extraHeader: "PoliceSpeed=30\n");
+            Frames.Write(Path.Combine(folder, "other.yuv"), "SN9", 3, width: 64, height: 48);
+            main = new MainFrame { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), Size = new Size(1024, 700), WindowState = FormWindowState.Normal };
+            main.Show();
+            main.ShowFilesList();
+            // Behind the licence check: the test names the allowed device itself.
+            ZuneImagesGroupSlider.YUVAllowedCodes = new List<string> { "SN1" };
+            main.ImportFolder = folder;
+            Slider.AddFolder(folder, true, "*.yuv");
+            Wait(300);
+        }
+
+        public void Dispose()
+        {
+            main.Close();
+            main.Dispose();
+            Settings.Default.Reset();
+        }
+
+        private T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        private ImagesFolderView List { get { return Field<ImagesFolderView>(main, "ifv"); } }
+        private ImagesDetailView Detail { get { return Field<ImagesDetailView>(main, "idv"); } }
+        private ZuneImagesGroupSlider Slider { get { return Field<ZuneImagesGroupSlider>(List, "zuneImagesGroupSlider1"); } }
+        private Point ScreenOf(Control c, int x, int y) { return c.PointToScreen(new Point(x, y)); }
+
+        private static void WaitFor(Func<bool> done)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < 15000) Wait(100);
+        }
+
+        private void OpenFirstFrame()
+        {
+            Point p = ScreenOf(Slider, 60, 40);
+            Xdotool(string.Format("mousemove {0} {1} click --repeat 2 --delay 80 1", p.X, p.Y));
+        }
+
+        [Fact]
+        public void LoadedFramesShowTheirTitles()
+        {
+            var titles = new List<string>();
+            Slider.CustomItemTitle += (s, arg) => titles.Add(arg.Value);
+            Slider.Refresh();
+            Wait(200);
+            Assert.Equal(2, List.FilesCount);
+            Assert.Contains("1: 05/03/2024 14:30:15 - 87 km/h  ", titles);
+        }
+
+        [Fact]
+        public void DetailShowsTheFrameAndArrowsPushpinAndEscapeMoveThroughTheList()
+        {
+            OpenFirstFrame();
+            Assert.True(Detail.Visible);
+            Assert.Equal("Vizier SN1", Detail.Controls.Find("lbDevice", true).Single().Text);
+            Assert.Equal("87 km/h", Detail.Controls.Find("lbRecSpeed", true).Single().Text);
+            Assert.Equal("avvicinamento", Detail.Controls.Find("lbDir", true).Single().Text);
+
+            Xdotool("key Right");
+            Assert.Equal("2.yuv", Detail.CurrentItem.Filename);
+            Assert.Equal("2.yuv", Slider.SelectedItems.Single().Filename);
+            Assert.Equal("30 km/h", Detail.Controls.Find("lbPatrolSpeed", true).Single().Text);
+
+            var map = (DevExpress.XtraMap.MapControl)Detail.Controls.Find("mapControl1", true).Single();
+            Point pin = ScreenOf(map, map.Width / 2, map.Height / 2 - 12);
+            Xdotool(string.Format("mousemove {0} {1} click 1", pin.X, pin.Y));
+            Assert.Equal("1.yuv", Detail.CurrentItem.Filename);
+
+            // DoEvents, which pumps these tests, skips the loop's key preprocessing, so the
+            // Escape key message is handed to it as Application.Run would.
+            var viewer = Detail.Controls.Find("imageViewer", true).Single();
+            var escape = Message.Create(viewer.Handle, 0x100, (IntPtr)Keys.Escape, IntPtr.Zero);
+            viewer.PreProcessMessage(ref escape);
+            Assert.True(List.Visible);
+            Assert.False(Detail.Visible);
+        }
+
+        [Fact]
+        public void SlidersChangeThePictureAndRightClickResets()
+        {
+            OpenFirstFrame();
+            var viewer = (ImageViewer)Detail.Controls.Find("imageViewer", true).Single();
+            var brightness = (TrackBar)Detail.Controls.Find("trackBrightness", true).Single();
+            Func<Color> pixel = () => ((Bitmap)viewer.Image).GetPixel(10, 10);
+            Color before = pixel();
+            brightness.Value = 16;
+            Assert.NotEqual(before, pixel());
+            Point p = ScreenOf(brightness, 20, 20);
+            Xdotool(string.Format("mousemove {0} {1} click 3", p.X, p.Y));
+            Assert.Equal(10, brightness.Value);
+            Assert.Equal(before, pixel());
+        }
+
+        [Fact]
+        public void ClickingALabelTogglesItsSettingAndTheBand()
+        {
+            OpenFirstFrame();
+            var viewer = (ImageViewer)Detail.Controls.Find("imageViewer", true).Single();
+            int height = viewer.Image.Height;
+            var label = Detail.Controls.Find("labelRecorded", true).Single();
+            Point p = ScreenOf(label, 5, 5);
+            Xdotool(string.Format("mousemove {0} {1} click 1", p.X, p.Y));
+            Assert.False(Settings.Default.PrintRecordedSpeed);
+            Assert.True(label.Font.Strikeout);
+            Assert.True(Settings.Default.PrintAllowedSpeed);
+            Settings.Default.PrintAllowedSpeed = Settings.Default.PrintProgressivePhoto = false;
+            Settings.Default.Save();
+            Wait(200);
+            Assert.True(viewer.Image.Height < height);
+        }
+
+        [Fact]
+        public void PlateAndLocationFeedTheTitleAndTheLocationLabelAsksForTheAddress()
+        {
+            OpenFirstFrame();
+            var plate = (TextBox)Detail.Controls.Find("txPlate", true).Single();
+            plate.Text = "ab123cd";
+            Assert.Equal("ab123cd", ((YuvExtData)Detail.CurrentItem.Tag).Plate);
+
+            int port = 18000 + Process.GetCurrentProcess().Id % 1000;
+            string server = Path.Combine(Path.GetDirectoryName(typeof(VizierJobsTests).Assembly.Location), "..", "..", "..", "..", "stubs", "BingLocations", "bin", "Debug", "net48", "BingLocations.exe");
+            using (var bing = Process.Start(new ProcessStartInfo("mono", "\"" + server + "\" " + port) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                bing.StandardOutput.ReadLine();
+                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+                try
+                {
+                    var label = Detail.Controls.Find("labelLoc", true).Single();
+                    Point p = ScreenOf(label, 5, 5);
+                    Xdotool(string.Format("mousemove {0} {1} click 1", p.X, p.Y));
+                }
+                finally
+                {
+                    bing.Kill();
+                }
+            }
+            Assert.Equal("Piazza del Duomo (Milano)", Detail.Controls.Find("txLoc", true).Single().Text);
+            Assert.Equal("Piazza del Duomo (Milano)", ((YuvExtData)Detail.CurrentItem.Tag).Location);
+        }
+
+        [Fact]
+        public void DeleteInTheListAsksAndRemovesOnlyFromTheList()
+        {
+            Point p = ScreenOf(Slider, 60, 40);
+            Xdotool(string.Format("mousemove {0} {1} click 1", p.X, p.Y));
+            Process.Start(new ProcessStartInfo("sh", "-c \"sleep 1.5; xdotool key Return\"") { UseShellExecute = false });
+            Xdotool("key Delete");
+            Wait(2000);
+            Assert.Equal(1, List.FilesCount);
+            Assert.True(File.Exists(Path.Combine(folder, "1.yuv")));
+        }
+
+        [Fact]
+        public void ExportToAFolderRepeatsTheTreeWithTheSettingsRules()
+        {
+            Settings.Default.ExportJPEG = true;
+            Settings.Default.ExportGPS = true;
+            string target = MapTests.NewFolder();
+            List.ExportAllItems(folder, target);
+            string xml = Path.Combine(target, "sub", "2.xml");
+            WaitFor(() => File.Exists(Path.Combine(target, "sub", "2.jpg")) && File.Exists(Path.Combine(target, "1.jpg")));
+            XElement frame = XElement.Load(xml);
+            Assert.Equal("45.4642", (string)frame.Element("Latitude"));
+            Assert.Null(frame.Element("Agent"));
+            Assert.Equal("2", (string)frame.Element("PhotoIndex"));
+        }
+
+        [Fact]
+        public void ExportToOneZipPutsXmlAndJpegSideBySide()
+        {
+            Settings.Default.ExportJPEG = true;
+            Settings.Default.ExportAgent = true;
+            ImagesDetailView.Agente = "Rossi";
+            string zip = Path.Combine(MapTests.NewFolder(), "out.zip");
+            List.ExportAlltemsSingleZIP(zip);
+            WaitFor(() => { try { using (ZipFile.OpenRead(zip)) return true; } catch { return false; } });
+            using (var archive = ZipFile.OpenRead(zip))
+            {
+                Assert.Equal(new[] { "1.jpg", "1.xml", "2.jpg", "2.xml" }, archive.Entries.Select(e => e.FullName).OrderBy(n => n));
+                using (var s = archive.GetEntry("1.xml").Open())
+                {
+                    XElement frame = XElement.Load(s);
+                    Assert.Equal("Rossi", (string)frame.Element("Agent"));
+                    Assert.Null(frame.Element("Latitude"));
+                }
+            }
+        }
+
+        [Fact]
+        public void PdfExportWritesOnePagePerFrame()
+        {
+            string pdf = Path.Combine(MapTests.NewFolder(), "out.pdf");
+            List.PDFAllItems(pdf);
+            WaitFor(() => File.Exists(pdf) && new FileInfo(pdf).Length > 0);
+            Wait(500);
+            string text = System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(pdf));
+            Assert.StartsWith("%PDF", text);
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(text, @"/Type\s*/Page\b").Count);
+        }
+    }
+}
