@@ -185,6 +185,18 @@ namespace Tests
         }
 
         [Fact]
+        public void DeleteInTheDetailAsksAndShowsTheNextFrame()
+        {
+            OpenFirstFrame();
+            var viewer = Detail.Controls.Find("imageViewer", true).Single();
+            var delete = Message.Create(viewer.Handle, 0x100, (IntPtr)Keys.Delete, IntPtr.Zero);
+            Process.Start(new ProcessStartInfo("sh", "-c \"sleep 1.5; xdotool key Return\"") { UseShellExecute = false });
+            viewer.PreProcessMessage(ref delete);
+            Assert.Equal(new[] { "2.yuv" }, Slider.ItemsAsArray().Select(i => i.Filename));
+            Assert.Equal("2.yuv", Detail.CurrentItem.Filename);
+        }
+
+        [Fact]
         public void ExportToAFolderRepeatsTheTreeWithTheSettingsRules()
         {
             Settings.Default.ExportJPEG = true;
