@@ -91,15 +91,14 @@ namespace ZuneFramework.Forms
                 if (buttons == MessageBoxButtons.AbortRetryIgnore)
                 {
                     var btnAbort = new ZuneButton { Caption = ZuneFramework.Properties.Resources.msgInterrupt, Size = new Size(75, 23), DialogResult = DialogResult.Abort };
-                    // Enter is left unset here; Esc is set later by the Cancel block, which
-                    // overrides Abort.
+                    // Enter goes to Retry, set next; Esc maps to Abort.
                     dialog.CancelButton = btnAbort;
                     btnAbort.TabStop = true;
                     btnAbort.TabIndex = ti++;
                     bts.Add(btnAbort);
                 }
 
-                if (buttons == MessageBoxButtons.RetryCancel)
+                if ((buttons == MessageBoxButtons.RetryCancel) || (buttons == MessageBoxButtons.AbortRetryIgnore))
                 {
                     var btnRetry = new ZuneButton { Caption = ZuneFramework.Properties.Resources.msgRetry, Size = new Size(75, 23), DialogResult = DialogResult.Retry };
                     dialog.AcceptButton = btnRetry;
@@ -127,7 +126,7 @@ namespace ZuneFramework.Forms
 
                 // Cancel is added after the earlier buttons and becomes the final CancelButton
                 // whenever it is present.
-                if ((buttons == MessageBoxButtons.YesNoCancel) || (buttons == MessageBoxButtons.OKCancel) || (buttons == MessageBoxButtons.RetryCancel) || (buttons == MessageBoxButtons.AbortRetryIgnore))
+                if ((buttons == MessageBoxButtons.YesNoCancel) || (buttons == MessageBoxButtons.OKCancel) || (buttons == MessageBoxButtons.RetryCancel))
                 {
                     var btnCancel = new ZuneButton { Caption = ZuneFramework.Properties.Resources.msgCancel, Size = new Size(75, 23), DialogResult = DialogResult.Cancel };
                     dialog.CancelButton = btnCancel;
