@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -13,7 +14,7 @@ namespace Tests
     {
         private static Form Host(params Control[] controls)
         {
-            var form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), Size = new Size(600, 400), FormBorderStyle = FormBorderStyle.None };
+            var form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), Size = new Size(900, 400), FormBorderStyle = FormBorderStyle.None };
             form.Controls.AddRange(controls);
             form.Show();
             Wait(300);
@@ -105,6 +106,140 @@ namespace Tests
             bar.Value = 500;
             bar.Value = -5;
             Assert.Equal(new[] { 50, 81, 0 }, scrolls);
+        }
+
+        [Fact]
+        public void ToolBarClicksItsItemsAndSkipsHiddenOnes()
+        {
+            var images = new ImageList { ImageSize = new Size(32, 32) };
+            images.Images.Add(new Bitmap(32, 32));
+            images.Images.Add(new Bitmap(32, 32));
+            var bar = new ZuneToolBar { Images = images, Size = new Size(200, 50) };
+            bar.Items.Add(new ZuneToolBar.ZuneToolBarItem { Id = 1, ItemIndex = 0 });
+            bar.Items.Add(new ZuneToolBar.ZuneToolBarItem { Id = 2, ItemIndex = 1 });
+            var clicked = new List<int>();
+            bar.OnItemClick += (s, item) => clicked.Add(item.Id);
+            using (Host(bar))
+            {
+                Click(bar, 50, 10);
+                bar.HideItem(1);
+                Click(bar, 10, 10);
+                bar.ShowItem(1);
+                Click(bar, 10, 10);
+                Assert.Equal(new[] { 2, 2, 1 }, clicked);
+            }
+        }
+
+        [Fact]
+        public void ProgressBarFillsItsShareAndClampsTheValue()
+        {
+            var bar = new ZuneProgressBar { Size = new Size(102, 12), BarColor = Color.Red, BackBarColor = Color.Blue };
+            bar.Value = 500;
+            Assert.Equal(100, bar.Value);
+            bar.Value = 40;
+            using (var shot = new Bitmap(102, 12))
+            {
+                bar.DrawToBitmap(shot, new Rectangle(0, 0, 102, 12));
+                Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(30, 6).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), shot.GetPixel(60, 6).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void WorkingBarRepaintsOnlyWhileWorking()
+        {
+            var bar = new ZuneWorkingBar { Size = new Size(200, 5) };
+            int repaints = 0;
+            bar.Invalidated += (s, e) => repaints++;
+            using (Host(bar))
+            {
+                Wait(300);
+                Assert.True(repaints > 2);
+                bar.Working = false;
+                Wait(100);
+                int stopped = repaints;
+                Wait(300);
+                Assert.Equal(stopped, repaints);
+            }
+        }
+
+        [Fact]
+        public void FadingEffectFadesToNothing()
+        {
+            var panel = new Panel { Size = new Size(100, 100), BackColor = Color.White };
+            using (Host(panel))
+            using (var fading = new ZuneFadingInEffect(panel, 255))
+            {
+                Assert.Equal(255, fading.FadingFormAnimation);
+                Wait(800);
+                Assert.Equal(0, fading.FadingFormAnimation);
+            }
+        }
+
+        [Fact]
+        public void TabControlHeaderClickShowsItsPage()
+        {
+            var tabs = new ZuneTabControl { Dock = DockStyle.Fill };
+            var first = new ZuneTabPage { Caption = "uno" };
+            var second = new ZuneTabPage { Caption = "due" };
+            tabs.Items.Add(first);
+            tabs.Items.Add(second);
+            var events = new List<string>();
+            tabs.OnTabPageChanging += (s, i, page) => events.Add("-" + page.Caption);
+            tabs.OnTabPageChanged += (s, i, page) => events.Add("+" + page.Caption);
+            using (Host(tabs))
+            {
+                var header = (ZuneMenuPanel)tabs.Controls.Find("tabPagesHeader", true).Single();
+                var label = header.ItemFromId(1);
+                Click(header, header.Offset + label.Left + label.Width / 2, 15);
+                Assert.Same(second, tabs.SelectedPage);
+                Assert.True(second.Visible);
+                Assert.False(first.Visible);
+                Assert.Equal(new[] { "-uno", "+due" }, events);
+            }
+        }
+
+        [Fact]
+        public void SettingsControlListClickShowsItsPage()
+        {
+            var settings = new ZuneSettingsControl { Dock = DockStyle.Fill };
+            var first = new ZuneSettingPage { Caption = "Generale" };
+            var second = new ZuneSettingPage { Caption = "Licenza" };
+            settings.Items.Add(first);
+            settings.Items.Add(second);
+            var events = new List<string>();
+            settings.OnSettingPageChanging += (s, i, page) => events.Add("-" + page.Caption);
+            settings.OnSettingPageChanged += (s, i, page) => events.Add("+" + page.Caption);
+            using (Host(settings))
+            {
+                var list = settings.Controls.Find("zuneSettingListBox1", true).Single();
+                Click(list, 40, 27);
+                Assert.Same(second, settings.SelectedPage);
+                Assert.True(second.Visible);
+                Assert.Equal(new[] { "-Generale", "+Licenza" }, events);
+            }
+        }
+
+        [Fact]
+        public void FormOptionsButtonAndSearchPromptRaiseTheirEvents()
+        {
+            using (var form = new ZuneForm { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), Size = new Size(400, 300), OptionsButton = true, EnableSearchBox = true })
+            {
+                int options = 0;
+                string search = null;
+                form.OptionsClick += () => options++;
+                form.SearchText += (s, text) => search = text;
+                form.Show();
+                Wait(300);
+                Point p = form.PointToScreen(new Point(form.Width - 88, 14));
+                Xdotool(string.Format("mousemove {0} {1} click 1", p.X, p.Y));
+                Assert.Equal(1, options);
+
+                Process.Start(new ProcessStartInfo("sh", "-c \"sleep 1.5; xdotool type bc; xdotool key Return\"") { UseShellExecute = false });
+                Xdotool("type a");
+                Wait(500);
+                Assert.Equal("abc", search);
+            }
         }
     }
 }

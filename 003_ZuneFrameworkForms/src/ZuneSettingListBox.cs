@@ -124,13 +124,13 @@ namespace ZuneFramework.Forms
         {
             if (this.items != null && this.items.Count > 0) {
                 if (e.KeyData == Keys.Up && this.SelectedPageIndex > 0)
-                    this.SelectedPageIndex--;
+                    SelectFromUser(this.SelectedPageIndex - 1);
                 if (e.KeyData == Keys.Down && this.selectedPageIndex < this.items.Count - 1)
-                    this.SelectedPageIndex++;
+                    SelectFromUser(this.SelectedPageIndex + 1);
                 if (e.KeyData == Keys.Home)
-                    this.SelectedPageIndex = 0;
+                    SelectFromUser(0);
                 if (e.KeyData == Keys.End)
-                    this.SelectedPageIndex = this.items.Count - 1;
+                    SelectFromUser(this.items.Count - 1);
             }
         	
         	
@@ -370,9 +370,23 @@ namespace ZuneFramework.Forms
         {
             int i = ItemFromPoint(e.Location);
             if (i >= 0) {
-                this.SelectedPageIndex = i;
+                SelectFromUser(i);
             }
             base.OnMouseDown(e);
+        }
+
+        /// <summary>
+        /// A page the user picks is selected through the settings control that holds this list,
+        /// so that control's selection and page events follow.
+        /// </summary>
+        private void SelectFromUser(int index)
+        {
+            for (Control c = Parent; c != null; c = c.Parent)
+                if (c is ZuneSettingsControl) {
+                    ((ZuneSettingsControl)c).SelectedPageIndex = index;
+                    return;
+                }
+            this.SelectedPageIndex = index;
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
