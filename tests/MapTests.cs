@@ -108,5 +108,59 @@ namespace Tests
             Assert.Equal(7.5, layer.Table.Rows[1]["VALUE"]);
             Assert.Equal(new System.Drawing.RectangleF(0, -20, 10, 20), map.Bounds);
         }
+
+        [Fact]
+        public void PolygonsCloseTheLayerAndFitToScreenShowsTheBounds()
+        {
+            string folder = NewFolder();
+            string shp = WriteShapefile(folder, new[] { new[] { 0.0, 0.0, 10.0, 0.0, 10.0, 20.0, 0.0, 0.0 } }, new[] { "Zona" }, new[] { 1.0 });
+            byte[] data = File.ReadAllBytes(shp);
+            data[100 + 8] = 5;
+            File.WriteAllBytes(shp, data);
+            var map = new Map();
+            var layer = map.ImportShapefile(shp);
+            Assert.True(layer.Closed);
+            Assert.Null(layer.Table);
+            Assert.Equal(4, layer.Items[0].Parts[0].Points.Length);
+
+            map.FitToScreen(200, 100);
+            Assert.Equal(5f, map.Zoom);
+            Assert.Equal(new System.Drawing.PointF(-5, -20), map.Location);
+        }
+
+        [Fact]
+        public void ARecordOfAnUnknownShapeTypeFailsTheWholeImport()
+        {
+            string shp = WriteShapefile(NewFolder(), new[] { new[] { 0.0, 0.0, 1.0, 1.0 } }, new[] { "X" }, new[] { 1.0 });
+            byte[] data = File.ReadAllBytes(shp);
+            data[100 + 8] = 31;
+            File.WriteAllBytes(shp, data);
+            var map = new Map();
+            Assert.Null(map.ImportShapefile(shp));
+            Assert.Empty(map.Items);
+        }
+
+        [Fact]
+        public void TheExifOrientationTagIsReadBackFromAPicture()
+        {
+            string file = Path.Combine(NewFolder(), "photo.jpg");
+            byte[] jpeg;
+            using (var bitmap = new System.Drawing.Bitmap(8, 4))
+            using (var stream = new MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
+                jpeg = stream.ToArray();
+            }
+            // An EXIF segment with one tag, Orientation (0x0112) = 6, put right after the JPEG's start.
+            byte[] tiff = { 0x49, 0x49, 0x2A, 0, 8, 0, 0, 0, 1, 0, 0x12, 0x01, 3, 0, 1, 0, 0, 0, 6, 0, 0, 0, 0, 0, 0, 0 };
+            byte[] exifHeader = Encoding.ASCII.GetBytes("Exif\0\0");
+            int length = 2 + exifHeader.Length + tiff.Length;
+            var app1 = new byte[] { 0xFF, 0xE1, (byte)(length >> 8), (byte)length }.Concat(exifHeader).Concat(tiff);
+            File.WriteAllBytes(file, jpeg.Take(2).Concat(app1).Concat(jpeg.Skip(2)).ToArray());
+            var picture = ZuneFramework.Forms.Extensions.LoadFromFileExt(null, file);
+            var exif = new ZuneFramework.EXIF.EXIFextractor(ref picture, "");
+            var orientation = exif.Cast<System.Web.UI.Pair>().Single(p => p.First.ToString() == "Orientation");
+            Assert.Equal(6, Convert.ToInt32(orientation.Second));
+        }
     }
 }

@@ -62,7 +62,7 @@ namespace ZuneFramework.Forms
         }
 
         /// <summary>
-        /// Loads a picture file without keeping the file open; its EXIF tags stay on the bitmap. A
+        /// Loads a picture file with its EXIF tags (Mono's GDI+ reads them only from a file); a
         /// .yuv frame is decoded.
         /// </summary>
         public static Bitmap LoadFromFileExt(this Bitmap image, string fileName)
@@ -73,7 +73,7 @@ namespace ZuneFramework.Forms
                     yuv.LoadYUV(fileName);
                     return new Bitmap(yuv.Image);
                 }
-            return (Bitmap)Image.FromStream(new MemoryStream(File.ReadAllBytes(fileName)));
+            return (Bitmap)Image.FromFile(fileName);
         }
 
         /// <summary>

@@ -623,7 +623,7 @@ namespace ZuneFramework.Forms
                 ParentForm.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
                 ParentForm.Width = Screen.PrimaryScreen.Bounds.Width;
                 ParentForm.Height = Screen.PrimaryScreen.Bounds.Height;
-
+                fullscreen = true;
             }
             else
             {
@@ -633,6 +633,7 @@ namespace ZuneFramework.Forms
                 ParentForm.Height = restore.height;
                 ParentForm.WindowState = System.Windows.Forms.FormWindowState.Normal;
                 ParentForm.FormBorderStyle = System.Windows.Forms.FormBorderStyle.Sizable;
+                fullscreen = false;
             }
         }
         #endregion

@@ -1197,7 +1197,7 @@ namespace ZuneFramework
                             BitmapProperties bitmapProperties = new BitmapProperties(new PixelFormat(Format.R8G8B8A8_UNorm, AlphaMode.Premultiplied));
                             int stride = 0;
 
-                            bitmap = Extensions.LoadFromFileExt((System.Drawing.Bitmap)null, FileName);
+                            bitmap = Img != null ? new System.Drawing.Bitmap(Img) : Extensions.LoadFromFileExt((System.Drawing.Bitmap)null, FileName);
 
                             // This must run before the pixel copy. Orientations 6 and 8 swap width
                             // and height, and the size and stride below are read from the rotated
@@ -1262,9 +1262,17 @@ namespace ZuneFramework
                     }).Start();
 
                 }
+				/// <summary>
+				/// A picture already in memory is uploaded like a loaded file, from a copy, and
+				/// joins the owner's Images when that is done.
+				/// </summary>
 				public InternalImage(ZuneImageViewer owner, System.Drawing.Bitmap img, int index)
 				{
-					throw new System.NotSupportedException();
+					this.Owner = owner;
+					this.Img = img;
+					this.Index = index;
+					LoadImage += owner.ii_LoadImage;
+					LoadImageAsync();
 				}
 			}
 		}
