@@ -241,5 +241,28 @@ namespace Tests
                 Assert.Equal("abc", search);
             }
         }
+
+        [Fact]
+        public void LoginBoxFlipsToTheNewPicture()
+        {
+            Func<Color, Bitmap> card = color => { var b = new Bitmap(36, 36); using (var g = Graphics.FromImage(b)) g.Clear(color); return b; };
+            var box = new ZuneLoginBox { Size = new Size(36, 36), CurrentImage = card(Color.Red) };
+            using (Host(box))
+            {
+                Wait(1500);
+                box.CurrentImage = card(Color.Blue);
+                Wait(150);
+                Func<Bitmap> shot = () => { var b = new Bitmap(36, 36); box.DrawToBitmap(b, new Rectangle(0, 0, 36, 36)); return b; };
+                using (Bitmap middle = shot())
+                {
+                    var colours = Enumerable.Range(0, 36).Select(x => middle.GetPixel(x, 18).ToArgb()).ToList();
+                    Assert.Contains(Color.Red.ToArgb(), colours);
+                    Assert.Contains(colours, c => c != Color.Red.ToArgb());
+                }
+                Wait(1500);
+                using (Bitmap end = shot())
+                    Assert.Equal(Color.Blue.ToArgb(), end.GetPixel(18, 18).ToArgb());
+            }
+        }
     }
 }
