@@ -264,5 +264,34 @@ namespace Tests
                     Assert.Equal(Color.Blue.ToArgb(), end.GetPixel(18, 18).ToArgb());
             }
         }
+
+        [Fact]
+        public void ListBoxShowsASortedViewAndReportsClicksAndCopies()
+        {
+            var table = new System.Data.DataTable();
+            table.Columns.Add("name");
+            foreach (var name in new[] { "Carla", "Anna", "Bruno" }) table.Rows.Add(name);
+            var list = new ZuneListBox { Size = new Size(300, 300), ItemHeight = 40, DelayClickInterval = 100, AllowMultiSelection = true, SortField = "name" };
+            var events = new List<string>();
+            list.ItemClick += (s, i) => events.Add("click " + i);
+            list.ItemDoubleClick += (s, i) => events.Add("double " + i);
+            list.ClipboardCopyTo += (s, i) => events.Add("copy " + i);
+            using (Host(list))
+            {
+                list.DataSource = table.DefaultView;
+                Click(list, 50, 60);
+                Assert.Equal("Bruno", ((System.Data.DataRowView)list.SelectedItem)["name"]);
+                ClickWith("ctrl", string.Format("mousemove {0} {1}", list.PointToScreen(Point.Empty).X + 50, list.PointToScreen(Point.Empty).Y + 100));
+                Assert.Equal(new[] { 1, 2 }, list.SelectedItems.OrderBy(i => i));
+                Xdotool("keydown ctrl");
+                Xdotool("key c");
+                Xdotool("keyup ctrl");
+                Point p = list.PointToScreen(new Point(50, 20));
+                Xdotool(string.Format("mousemove {0} {1} click --repeat 2 --delay 80 1", p.X, p.Y));
+                // The view's current row (0) is selected when the source is set.
+                Assert.Equal(new[] { "click 0", "click 1", "click 2", "copy 2" }, events.Take(4));
+                Assert.Contains("double 0", events);
+            }
+        }
     }
 }
