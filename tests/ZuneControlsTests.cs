@@ -293,5 +293,23 @@ namespace Tests
                 Assert.Contains("double 0", events);
             }
         }
+
+        [Fact]
+        public void ArrowsListBoxSelectsByClickAndKeys()
+        {
+            var list = new ZuneArrowsListBox { Size = new Size(200, 200) };
+            foreach (var caption in new[] { "uno", "due", "tre" }) list.Items.Add(new ZuneArrowsListBox.Item(caption));
+            var events = new List<string>();
+            list.SelectedItemChanged += (s, item) => events.Add(item.Caption);
+            list.SelectedItemIndexChanged += (s, i) => events.Add(i.ToString());
+            using (Host(list))
+            {
+                Click(list, 50, 27);
+                Xdotool("key Down");
+                Xdotool("key Down");
+                Xdotool("key Home");
+                Assert.Equal(new[] { "due", "1", "tre", "2", "uno", "0" }, events);
+            }
+        }
     }
 }
