@@ -311,5 +311,31 @@ namespace Tests
                 Assert.Equal(new[] { "due", "1", "tre", "2", "uno", "0" }, events);
             }
         }
+
+        [Fact]
+        public void FolderBrowserListsSubfoldersAndReportsTheChosenOne()
+        {
+            string folder = MapTests.NewFolder();
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(folder, "alfa", "interna"));
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(folder, "beta"));
+            var browser = new ZuneFolderBrowser { Size = new Size(300, 300) };
+            var chosen = new List<string>();
+            string[] withSubfolders = null;
+            browser.FolderSelectionChanged += (s, f) => chosen.Add(f);
+            browser.FoldersSelectionChanged += (s, f) => withSubfolders = f;
+            using (Host(browser))
+            {
+                browser.AddFolder(folder, true);
+                browser.AddHtmlFolder("http://127.0.0.1/foto/2024/");
+                var root = browser.SelectedFolder;
+                Assert.Equal(new[] { "alfa", "beta" }, root.Items.Select(i => i.Display).OrderBy(n => n));
+                var alfa = root.Items.Single(i => i.Display == "alfa");
+                Wait(300);
+                Click(browser, alfa.Rect.X + 40, alfa.Rect.Y + 10);
+                Assert.Same(alfa, browser.SelectedFolder);
+                Assert.Equal(new[] { folder, alfa.Folder }, chosen);
+                Assert.Equal(new[] { alfa.Folder, System.IO.Path.Combine(alfa.Folder, "interna") }, withSubfolders);
+            }
+        }
     }
 }
