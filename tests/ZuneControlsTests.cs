@@ -337,5 +337,104 @@ namespace Tests
                 Assert.Equal(new[] { alfa.Folder, System.IO.Path.Combine(alfa.Folder, "interna") }, withSubfolders);
             }
         }
+
+        [Fact]
+        public void TabbedListBoxFormatsAndCustomisesCellsAndReportsClicks()
+        {
+            var table = new System.Data.DataTable();
+            table.Columns.Add("name");
+            table.Columns.Add("price", typeof(double));
+            table.Columns.Add("web");
+            table.Rows.Add("Anna", 1234.5, "http://127.0.0.1/anna");
+            table.Rows.Add("Bruno", 0.0, "");
+            var list = new ZuneTabbedListBox { Size = new Size(400, 200) };
+            list.Columns.Add(new ZuneTabbedListBox.Column(list, "N") { FieldName = "name", FixedWidth = 100 });
+            list.Columns.Add(new ZuneTabbedListBox.Column(list, "P") { FieldName = "price", FixedWidth = 100, DisplayFormat = "{0:0.00}" });
+            list.Columns.Add(new ZuneTabbedListBox.Column(list, "W") { FieldName = "web", FixedWidth = 150, CellKind = ZuneTabbedListBox.Column.CellKindEnum.WebLink });
+            var events = new List<string>();
+            list.ItemClick += (s, i) => events.Add("click " + i);
+            list.ItemCellDoubleClick += (s, i, c, column) => events.Add(string.Format("cell {0} {1} {2}", i, c, column.Caption));
+            list.CustomizeRowAppearance += (s, arg) => { if ((string)arg.Row["name"] == "Bruno") arg.TextColor = Color.Red; };
+            using (Host(list))
+            {
+                list.DataSource = table;
+                Wait(300);
+                Func<int, bool> redInRow = top => { using (var b = new Bitmap(400, 200)) { list.DrawToBitmap(b, new Rectangle(0, 0, 400, 200)); return Enumerable.Range(5, 95).Any(x => Enumerable.Range(top, 21).Any(y => { Color c = b.GetPixel(x, y); return c.R > 180 && c.G < 90 && c.B < 90; })); } };
+                Assert.False(redInRow(21));
+                Assert.True(redInRow(42));
+                Click(list, 50, 50);
+                Point cell = list.PointToScreen(new Point(150, 30));
+                Xdotool(string.Format("mousemove {0} {1} click --repeat 2 --delay 80 1", cell.X, cell.Y));
+                Wait(600);
+                Assert.Equal(new[] { "click 1", "click 0", "cell 0 1 P" }, events);
+                Click(list, 250, 30);
+                Assert.Same(Cursors.Hand, list.Cursor);
+                Click(list, 250, 50);
+                Assert.Same(Cursors.Default, list.Cursor);
+                // A double-click on the price column's separator fits it to the widest formatted value.
+                Point separator = list.PointToScreen(new Point(206, 10));
+                Xdotool(string.Format("mousemove {0} {1} click --repeat 2 --delay 80 1", separator.X, separator.Y));
+                Wait(600);
+                using (Graphics g = list.CreateGraphics())
+                {
+                    Assert.Equal((int)g.MeasureString(string.Format("{0:0.00}", 1234.5), list.ListBoxFont).Width + 4, list.Columns[1].FixedWidth);
+                    list.CustomCellText += (s, arg) => arg.Text = arg.Column.Caption == "N" ? "una cella molto lunga" : null;
+                    list.Invalidate();
+                    Wait(300);
+                    separator = list.PointToScreen(new Point(102, 10));
+                    Xdotool(string.Format("mousemove {0} {1} click --repeat 2 --delay 80 1", separator.X, separator.Y));
+                    Wait(600);
+                    Assert.Equal((int)g.MeasureString("una cella molto lunga", list.ListBoxFont).Width + 4 + 10, list.Columns[0].FixedWidth);
+                }
+            }
+        }
+
+        private static ZuneGroupListControl GroupList()
+        {
+            var options = new System.Data.DataTable();
+            options.Columns.Add("id", typeof(int));
+            options.Columns.Add("name");
+            options.Rows.Add(7, "alfa");
+            options.Rows.Add(9, "beta");
+            var list = new ZuneGroupListControl { Size = new Size(300, 300) };
+            // Rows: 0 header, 1 spacer, 2-3 links, 4 spacer, 5 header, 6 spacer, 7-8 check boxes, 9 spacer.
+            list.AddGroup("Collegamenti", new List<string> { "uno", "due" }, null, ZuneGroupListControl.GroupItemKinds.PlainLink);
+            list.AddGroup("Opzioni", options, "id", ZuneGroupListControl.GroupItemKinds.CheckBox, 1, "name");
+            return list;
+        }
+
+        [Fact]
+        public void GroupListReportsLinksGroupNamesAndCheckBoxes()
+        {
+            var list = GroupList();
+            var events = new List<string>();
+            list.ItemClick += (s, arg) => events.Add(string.Format("click {0} {1} {2} {3}", arg.Group.GroupName, arg.Index, arg.Item is System.Data.DataRow ? ((System.Data.DataRow)arg.Item)["name"] : arg.Item, arg.PrimaryKey));
+            list.ItemCheckbox += (s, arg) => events.Add(string.Format("check {0} {1}", ((System.Data.DataRow)arg.Item)["name"], arg.Checked));
+            using (Host(list))
+            {
+                Click(list, 10, 3 * 18 + 9);
+                Click(list, 40, 5 * 18 + 9);
+                Click(list, 5, 7 * 18 + 9);
+                Click(list, 40, 8 * 18 + 9);
+                Assert.Equal(new[] { "click Collegamenti 1 due 0", "click Opzioni -1  0", "check alfa 1", "click Opzioni 1 beta 9" }, events);
+            }
+        }
+
+        [Fact]
+        public void GroupListReportsTheLastCheckBoxStatesOnceAfterTheDelay()
+        {
+            var list = GroupList();
+            var events = new List<string>();
+            list.ItemDelayedCheckbox += (s, arg) => events.Add(string.Format("{0} {1} {2}", arg.Index, arg.PrimaryKey, arg.Checked));
+            using (Host(list))
+            {
+                Click(list, 5, 7 * 18 + 9);
+                Click(list, 5, 7 * 18 + 9);
+                Click(list, 5, 8 * 18 + 9);
+                Assert.Empty(events);
+                Wait(3000);
+                Assert.Equal(new[] { "0 7 2", "1 9 1" }, events);
+            }
+        }
     }
 }

@@ -610,7 +610,7 @@ namespace ZuneFramework.Forms {
         bool HotTrackItemCheckBox;
         protected override void OnMouseDown(MouseEventArgs e) {
             int ii = ItemFromPoint(e.Location);
-            if (ii >= 0 && ItemClick != null) {
+            if (ii >= 0) {
                 if (Items[ii].GroupOwner != null) {
                     //Checkbox group
                     if (Items[ii].GroupOwner.Kind == GroupItemKinds.CheckBox) {
