@@ -58,7 +58,7 @@ namespace Tests
         private ZuneImagesGroupSlider Slider { get { return Field<ZuneImagesGroupSlider>(List, "zuneImagesGroupSlider1"); } }
         private Point ScreenOf(Control c, int x, int y) { return c.PointToScreen(new Point(x, y)); }
 
-        private static void WaitFor(Func<bool> done)
+        internal static void WaitFor(Func<bool> done)
         {
             var watch = Stopwatch.StartNew();
             while (!done() && watch.ElapsedMilliseconds < 15000) Wait(100);

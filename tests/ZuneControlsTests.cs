@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -434,6 +435,125 @@ namespace Tests
                 Assert.Empty(events);
                 Wait(3000);
                 Assert.Equal(new[] { "0 7 2", "1 9 1" }, events);
+            }
+        }
+
+        private static string Picture(string file, Color color, int width, int height)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            using (var b = new Bitmap(width, height))
+            {
+                using (var g = Graphics.FromImage(b)) g.Clear(color);
+                b.Save(file, System.Drawing.Imaging.ImageFormat.Jpeg);
+            }
+            return file;
+        }
+
+        private static bool Near(Color seen, Color expected)
+        {
+            return Math.Abs(seen.R - expected.R) + Math.Abs(seen.G - expected.G) + Math.Abs(seen.B - expected.B) < 60;
+        }
+
+        [Fact]
+        public void ImageSliderLoadsAFolderThroughItsThumbnailCacheAndActsOnTheSelectedPicture()
+        {
+            string folder = Path.Combine(MapTests.NewFolder(), "foto");
+            string fresh = Picture(Path.Combine(folder, "a.jpg"), Color.Red, 400, 300);
+            string cached = Picture(Path.Combine(folder, "b.jpg"), Color.Red, 400, 300);
+            // The cache folder is named as the control names it, after the thumbnail size.
+            Func<string, string> cacheOf = file => Path.GetDirectoryName(file) + "\\180x180\\" + Path.GetFileName(file);
+            Picture(cacheOf(cached), Color.Lime, 100, 50);
+            var slider = new ZuneImageSlider { Size = new Size(500, 300), CreateThumbnails = true };
+            var events = new List<string>();
+            slider.DoubleClickImage += (s, item) => events.Add("double " + item.Description);
+            slider.RemoveImageRequest += (s, item) => { events.Add("remove " + item.Description); slider.RemoveImage(item); };
+            using (Host(slider))
+            {
+                slider.LoadFromFolderAsynch(folder);
+                VizierJobsTests.WaitFor(() => slider.Items.Count == 2 && slider.Items.All(i => i.Status == 1));
+                var a = slider.Items.Single(i => i.Description == "a.jpg");
+                var b = slider.Items.Single(i => i.Description == "b.jpg");
+                Assert.Equal(new Size(180, 135), a.ImageSize);
+                Assert.True(File.Exists(cacheOf(fresh)));
+                Assert.Equal(new Size(100, 50), b.ImageSize);
+                Assert.True(Near(b.Image.GetPixel(50, 25), Color.Lime));
+                int ax = slider.Items.IndexOf(a) * 210 + 90;
+                Point p = slider.PointToScreen(new Point(ax, 90));
+                Xdotool(string.Format("mousemove {0} {1} click --repeat 2 --delay 80 1", p.X, p.Y));
+                Wait(600);
+                // Mono's clipboard tells an image from text, but gives no image back.
+                Clipboard.SetText("testo");
+                Xdotool("keydown ctrl");
+                Xdotool("key c");
+                Xdotool("keyup ctrl");
+                Assert.True(Clipboard.ContainsImage());
+                Xdotool("key Delete");
+                Assert.Equal(new[] { "double a.jpg", "remove a.jpg" }, events);
+                Assert.Equal(new[] { b }, slider.Items);
+            }
+        }
+
+        [Fact]
+        public void ImageSliderLoadsAListOfFilesAndAWebListing()
+        {
+            string folder = MapTests.NewFolder();
+            string file = Picture(Path.Combine(folder, "c.jpg"), Color.Blue, 400, 300);
+            var listed = new ZuneImageSlider { Size = new Size(500, 300) };
+            using (Host(listed))
+            {
+                listed.LoadFromFolderAsynch(new List<string> { file + "\tsuggerimento\tdescrizione\tetichetta", Path.Combine(folder, "mancante.jpg") + "\tsolo testo", Path.Combine(folder, "assente.jpg") });
+                VizierJobsTests.WaitFor(() => listed.Items.Count == 2 && listed.Items.All(i => i.Status == 1));
+                Assert.Equal(new[] { "descrizione|suggerimento|etichetta", "|solo testo|" }, listed.Items.Select(i => i.Description + "|" + i.Tooltip + "|" + i.Tag));
+                // Without the cache the picture is scaled to fit the item; a missing file shows its tooltip.
+                Assert.Equal(new[] { new Size(180, 135), new Size(80, 80) }, listed.Items.Select(i => i.ImageSize));
+            }
+
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var pages = new Dictionary<string, byte[]>
+            {
+                { "/foto/", System.Text.Encoding.UTF8.GetBytes("<html>\n<a href=\"a.jpg\">a.jpg</a>\n<a href=\"b.jpg\">b.jpg</a>\n<a href=\"note.txt\">note.txt</a>\n</html>") },
+                { "/foto/180x180/a.jpg", File.ReadAllBytes(Picture(Path.Combine(folder, "small.jpg"), Color.Lime, 90, 60)) },
+                { "/foto/b.jpg", File.ReadAllBytes(Picture(Path.Combine(folder, "big.jpg"), Color.Red, 400, 300)) },
+            };
+            var http = new System.Net.HttpListener();
+            http.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            http.Start();
+            new System.Threading.Thread(() =>
+            {
+                while (http.IsListening)
+                {
+                    try
+                    {
+                        var context = http.GetContext();
+                        byte[] body;
+                        context.Response.StatusCode = pages.TryGetValue(context.Request.Url.AbsolutePath, out body) ? 200 : 404;
+                        if (body != null) context.Response.OutputStream.Write(body, 0, body.Length);
+                        context.Response.Close();
+                    }
+                    catch (Exception) { }
+                }
+            }) { IsBackground = true }.Start();
+            var proxy = System.Net.WebRequest.DefaultWebProxy;
+            System.Net.WebRequest.DefaultWebProxy = null;
+            var web = new ZuneImageSlider { Size = new Size(500, 300) };
+            try
+            {
+                using (Host(web))
+                {
+                    web.LoadFromFolderAsynch("http://127.0.0.1:" + port + "/foto/");
+                    VizierJobsTests.WaitFor(() => web.Items.Count == 2 && web.Items.All(i => i.Status == 1));
+                    Assert.Equal(new[] { "a.jpg", "b.jpg" }, web.Items.Select(i => i.Description));
+                    // a.jpg comes from the thumbnail folder on the server, b.jpg (none there) in full.
+                    Assert.Equal(new[] { new Size(90, 60), new Size(400, 300) }, web.Items.Select(i => i.ImageSize));
+                }
+            }
+            finally
+            {
+                System.Net.WebRequest.DefaultWebProxy = proxy;
+                http.Stop();
             }
         }
     }
