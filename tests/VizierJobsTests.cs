@@ -70,6 +70,44 @@ namespace Tests
             Xdotool(string.Format("mousemove {0} {1} click --repeat 2 --delay 80 1", p.X, p.Y));
         }
 
+        private void ClickMenu(string menu, int id)
+        {
+            var panel = Field<ZuneMenuPanel>(main, menu);
+            var item = panel.ItemFromId(id);
+            Point p = ScreenOf(panel, panel.Offset + item.Left + item.Width / 2, panel.Height / 2);
+            Xdotool(string.Format("mousemove {0} {1} click 1", p.X, p.Y));
+        }
+
+        // Answers the next folder dialog, Mono's tree under Desktop, My Computer and the root file
+        // system: opens the tree along the path and presses OK, or presses Cancel without a path.
+        private static void AnswerFolderDialog(string path)
+        {
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += delegate
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                if (dialog == null) return;
+                timer.Dispose();
+                if (path == null)
+                {
+                    dialog.CancelButton.PerformClick();
+                    return;
+                }
+                var tree = dialog.Controls.OfType<TreeView>().Single();
+                TreeNode node = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "My Computer");
+                node.Expand();
+                node = node.Nodes[0];
+                foreach (string part in path.Split(new[] { Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    node.Expand();
+                    node = node.Nodes.Cast<TreeNode>().Single(n => n.Text == part);
+                }
+                tree.SelectedNode = node;
+                dialog.AcceptButton.PerformClick();
+            };
+            timer.Start();
+        }
+
         [Fact]
         public void LoadedFramesShowTheirTitles()
         {
@@ -209,6 +247,47 @@ namespace Tests
             Assert.Equal("45.4642", (string)frame.Element("Latitude"));
             Assert.Null(frame.Element("Agent"));
             Assert.Equal("2", (string)frame.Element("PhotoIndex"));
+        }
+
+        [Fact]
+        public void ACancelledLoadKeepsTheFolderThatTheFolderExportRepeats()
+        {
+            AnswerFolderDialog(null);
+            ClickMenu("zuneMenuPanel1", 1);
+            Assert.Equal(folder, main.ImportFolder);
+            string target = MapTests.NewFolder();
+            AnswerFolderDialog(target);
+            ClickMenu("zuneMenuPanel2", 2);
+            WaitFor(() => File.Exists(Path.Combine(target, "sub", "2.xml")) && File.Exists(Path.Combine(target, "1.xml")));
+            Assert.True(File.Exists(Path.Combine(target, "sub", "2.xml")));
+        }
+
+        [Fact]
+        public void TheCacheSetOnTheSettingsPageIsSavedAndFollowedByTheDetailMap()
+        {
+            Settings.Default.MapCacheFolder = MapTests.NewFolder();
+            OpenFirstFrame();
+            var link = Field<LinkLabel>(main, "linkSettings");
+            Point p = ScreenOf(link, link.Width / 2, link.Height / 2);
+            Xdotool(string.Format("mousemove {0} {1} click 1", p.X, p.Y));
+            SettingsView page = Field<SettingsView>(main, "svw");
+            var size = (DevExpress.XtraEditors.TextEdit)page.Controls.Find("txCache", true).Single();
+            var useCache = (CheckBox)page.Controls.Find("chkUseCache", true).Single();
+            var map = (DevExpress.XtraMap.MapControl)Detail.Controls.Find("mapControl1", true).Single();
+            var cache = ((DevExpress.XtraMap.ImageTilesLayer)map.Layers.First()).DataProvider.CacheOptions;
+
+            size.EditValue = "250";
+            useCache.Checked = true;
+            Assert.Equal(250, cache.DiskLimit);
+            Assert.Equal(Settings.Default.MapCacheFolder, cache.DiskFolder);
+            useCache.Checked = false;
+            Assert.Equal(0, cache.DiskLimit);
+            useCache.Checked = true;
+            Assert.Equal(250, cache.DiskLimit);
+
+            size.EditValue = "300";
+            Settings.Default.Reload();
+            Assert.Equal(300, Settings.Default.MapCache);
         }
 
         [Fact]

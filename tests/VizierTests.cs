@@ -126,5 +126,27 @@ namespace Tests
                 Settings.Default.Reset();
             }
         }
+
+        [Fact]
+        public void AZoomedFrameIsDraggedNoFurtherThanItsRightAndBottomEdges()
+        {
+            using (var picture = new Bitmap(400, 300))
+            using (var form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), FormBorderStyle = FormBorderStyle.None, ClientSize = new Size(200, 150) })
+            {
+                using (var g = Graphics.FromImage(picture)) g.Clear(Color.Lime);
+                var viewer = new ImageViewer { Dock = DockStyle.Fill, BackColor = Color.Black, Image = picture };
+                form.Controls.Add(viewer);
+                form.Show();
+                viewer.Zoom = 1;
+                ZuneImagesGroupSliderTests.Wait(300);
+                for (int i = 0; i < 2; i++)
+                    ZuneImagesGroupSliderTests.Xdotool("mousemove 190 140 mousedown 1 mousemove 100 75 mousemove 10 10 mouseup 1");
+                using (var shown = new Bitmap(200, 150))
+                {
+                    viewer.DrawToBitmap(shown, new Rectangle(0, 0, 200, 150));
+                    Assert.Equal(Color.Lime.ToArgb(), shown.GetPixel(195, 145).ToArgb());
+                }
+            }
+        }
     }
 }

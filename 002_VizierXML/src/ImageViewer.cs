@@ -216,6 +216,8 @@ namespace Vizier_XML
                 float maxWidth = this.Image.Width - this.Width / this.Zoom;
                 float maxHeight = this.Image.Height - this.Height / this.Zoom;
 
+                if (newX > maxWidth) newX = maxWidth;
+                if (newY > maxHeight) newY = maxHeight;
                 if (newX < 0) newX = 0;
                 if (newY < 0) newY = 0;
 

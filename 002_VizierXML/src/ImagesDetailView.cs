@@ -180,12 +180,10 @@ namespace Vizier_XML
                         if (Vizier_XML.Properties.Settings.Default.MapKind == 1) d.Kind = BingMapKind.Hybrid;
                         if (Vizier_XML.Properties.Settings.Default.MapKind == 2) d.Kind = BingMapKind.Road;
 
-                        // The disk cache is set up only when the current DiskLimit is above zero.
-                        // Once the else branch has set it to 0, this condition fails on every
-                        // later reload.
+                        // The disk cache is set up only when the configured size is above zero.
                         if (Vizier_XML.Properties.Settings.Default.UseMapCache
                             && !String.IsNullOrEmpty(Vizier_XML.Properties.Settings.Default.MapCacheFolder)
-                            && d.CacheOptions.DiskLimit > 0)
+                            && Vizier_XML.Properties.Settings.Default.MapCache > 0)
                         {
                             d.CacheOptions.DiskFolder = Vizier_XML.Properties.Settings.Default.MapCacheFolder;
                             // 180 days, as TimeSpan(days, hours, minutes, seconds).

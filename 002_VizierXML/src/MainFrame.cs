@@ -73,8 +73,7 @@ namespace Vizier_XML
         }
 
         /// <summary>
-        /// Overwritten by every load attempt, including one whose result is null. The folder
-        /// exports pass it on as the source folder.
+        /// The folder of the last load; the folder exports pass it on as the source folder.
         /// </summary>
         public String ImportFolder = String.Empty;
         public MainFrame()
@@ -413,9 +412,10 @@ namespace Vizier_XML
         {
             if (item.Id == 1)
             {
-                ImportFolder = AskForFolder("{A6B311AF-8BC3-428D-B5F4-2CC2F7525A3E}");
-                if (ImportFolder != null)
+                String folder = AskForFolder("{A6B311AF-8BC3-428D-B5F4-2CC2F7525A3E}");
+                if (folder != null)
                 {
+                    ImportFolder = folder;
                     HidePages();
                     ShowFilesList();
                     // ifv is non-null here because ShowFilesList creates it.

@@ -340,6 +340,7 @@ namespace Vizier_XML
             try
             {
 				Properties.Settings.Default.MapCache = Convert.ToInt32(txCache.EditValue);
+				Properties.Settings.Default.Save();
 			}
 			catch
             {
