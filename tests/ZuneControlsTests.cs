@@ -82,8 +82,8 @@ namespace Tests
         public void MenuPanelClickRaisesItsItemAndSelectsInSelectMode()
         {
             var menu = new ZuneMenuPanel { Location = new Point(0, 0), Size = new Size(600, 40), SelectionMode = ZuneMenuPanel.SelectMode.SelectItem };
-            menu.AddItem("primo", null, 1);
-            menu.AddItem("secondo", null, 2);
+            menu.AddItem("primo", 1, 1);
+            menu.AddItem("secondo", 2, 2);
             var clicked = new List<int>();
             menu.OnItemClick += (s, item) => clicked.Add(item.Id);
             using (Host(menu))
@@ -92,6 +92,8 @@ namespace Tests
                 Click(menu, menu.Offset + second.Left + second.Width / 2, 20);
                 Assert.Equal(new[] { 2 }, clicked);
                 Assert.Equal(1, menu.SelectedItemIndex);
+                menu.SelectItemByTag(1);
+                Assert.Equal(new[] { true, false }, menu.Items.Select(i => i.Current));
                 menu.SelectionMode = ZuneMenuPanel.SelectMode.ClickItem;
                 Assert.Equal(-1, menu.SelectedItemIndex);
             }
@@ -106,7 +108,13 @@ namespace Tests
             bar.Value = 50;
             bar.Value = 500;
             bar.Value = -5;
-            Assert.Equal(new[] { 50, 81, 0 }, scrolls);
+            using (Host(bar))
+            {
+                bar.Focus();
+                Xdotool("key Next");
+                Xdotool("key Prior");
+            }
+            Assert.Equal(new[] { 50, 81, 0, 20, 0 }, scrolls);
         }
 
         [Fact]
@@ -128,6 +136,8 @@ namespace Tests
                 bar.ShowItem(1);
                 Click(bar, 10, 10);
                 Assert.Equal(new[] { 2, 2, 1 }, clicked);
+                Click(bar, 150, 10);
+                Assert.Equal(-1, bar.HoverIndex);
             }
         }
 
@@ -336,6 +346,12 @@ namespace Tests
                 Assert.Same(alfa, browser.SelectedFolder);
                 Assert.Equal(new[] { folder, alfa.Folder }, chosen);
                 Assert.Equal(new[] { alfa.Folder, System.IO.Path.Combine(alfa.Folder, "interna") }, withSubfolders);
+                // Four rows where three fit: the wheel scrolls one row, bringing the web folder under the pointer.
+                browser.Height = 20 + 3 * 20 + 10;
+                Point beta = browser.PointToScreen(new Point(60, 70));
+                Xdotool(string.Format("mousemove {0} {1} click 5", beta.X, beta.Y));
+                Click(browser, 60, 70);
+                Assert.True(browser.SelectedFolder.HtmlFolder);
             }
         }
 
@@ -373,7 +389,7 @@ namespace Tests
                 Click(list, 250, 50);
                 Assert.Same(Cursors.Default, list.Cursor);
                 // A double-click on the price column's separator fits it to the widest formatted value.
-                Point separator = list.PointToScreen(new Point(206, 10));
+                Point separator = list.PointToScreen(new Point(202, 10));
                 Xdotool(string.Format("mousemove {0} {1} click --repeat 2 --delay 80 1", separator.X, separator.Y));
                 Wait(600);
                 using (Graphics g = list.CreateGraphics())
@@ -387,6 +403,11 @@ namespace Tests
                     Wait(600);
                     Assert.Equal((int)g.MeasureString("una cella molto lunga", list.ListBoxFont).Width + 4 + 10, list.Columns[0].FixedWidth);
                 }
+                // Page Up and Page Down stop at the first and the last row.
+                Xdotool("key Prior");
+                Assert.Equal(0, list.SelectedIndex);
+                Xdotool("key Next");
+                Assert.Equal(1, list.SelectedIndex);
             }
         }
 
@@ -490,6 +511,45 @@ namespace Tests
                 Xdotool("key Delete");
                 Assert.Equal(new[] { "double a.jpg", "remove a.jpg" }, events);
                 Assert.Equal(new[] { b }, slider.Items);
+            }
+        }
+
+        [Fact]
+        public void ImageSliderWrapsRowsAtTheColumnsItsClicksCountAndScrollsToTheLastRow()
+        {
+            var slider = new ZuneImageSlider { Size = new Size(600, 500) };
+            var doubled = new List<string>();
+            slider.DoubleClickImage += (s, item) => doubled.Add(item.Tooltip);
+            for (int i = 0; i < 20; i++)
+            {
+                var picture = new Bitmap(180, 135);
+                using (var g = Graphics.FromImage(picture)) g.Clear(Color.Lime);
+                slider.Items.Add(picture, "", i.ToString());
+            }
+            using (Host(slider))
+            {
+                slider.Height = 501;
+                Wait(300);
+                using (var shown = new Bitmap(600, 501))
+                {
+                    slider.DrawToBitmap(shown, new Rectangle(0, 0, 600, 501));
+                    // Two columns fit beside the bar, so the third picture starts the second row;
+                    // pictures without a file time show no date.
+                    Assert.False(Near(shown.GetPixel(510, slider.Padding.Top + 90), Color.Lime));
+                    Assert.True(Near(shown.GetPixel(slider.Padding.Left + 90, slider.Padding.Top + 245 + 90), Color.Lime));
+                    Assert.True(Enumerable.Range(slider.Padding.Left, 180).All(x => Enumerable.Range(slider.Padding.Top + 190, 30).All(y => shown.GetPixel(x, y).R > 200)));
+                }
+                // Both the wheel and Page Down on the bar scroll far enough to show the last picture there.
+                Point last = slider.PointToScreen(new Point(slider.Padding.Left + 300, 300));
+                Xdotool(string.Format("mousemove {0} {1} click --repeat 25 --delay 30 5", last.X, last.Y));
+                Xdotool("click --repeat 2 --delay 80 1");
+                Wait(600);
+                Xdotool("click --repeat 25 --delay 30 4");
+                slider.Controls.OfType<ZuneScrollBar>().Single(b => b.Visible).Focus();
+                Xdotool("key --repeat 8 --delay 50 Next");
+                Xdotool("click --repeat 2 --delay 80 1");
+                Wait(600);
+                Assert.Equal(new[] { "19", "19" }, doubled);
             }
         }
 

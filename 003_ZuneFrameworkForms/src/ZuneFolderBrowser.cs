@@ -441,7 +441,7 @@ namespace ZuneFramework.Forms
                 // The bar only shows and takes input when there are more rows than fit in the
                 // view. Its visibility changes InternalWidth, which is used for row backgrounds
                 // and tooltips.
-                vScrollBar.Enabled = vScrollBar.Visible = vScrollBar.MaxValue > InternalHeight / 20;
+                vScrollBar.Enabled = vScrollBar.Visible = vScrollBar.MaxValue >= InternalHeight / 20;
                 vScrollBar.PageSize = InternalHeight / 20;
                 Invalidate();
             }

@@ -858,8 +858,7 @@ namespace ZuneFramework.Forms
                     {
                         value = 0;
                     }
-                    // Vertical scrolling is clamped to ScrollMaximum minus the visible height.
-                    // That is the same limit FixScrollBars already subtracts.
+                    // Vertical scrolling stops when the last page of rows is in view.
                     if (value > ((ScrollMaximum - ClientHeight)))
                     {
                         value = ((ScrollMaximum - ClientHeight));
@@ -1799,10 +1798,7 @@ FontStyle.Regular, GraphicsUnit.Point, ((byte)(0))))
 
                         if (!Sliding)
                         {
-                            // With a bar, the maximum is the content height minus one page. In
-                            // sliding mode below it is the full content height, because
-                            // DoAnimationMotion compares it with the view itself.
-                            ScrollMaximum = (((rows) * (ItemsPadHeight)) - ClientHeight);
+                            ScrollMaximum = (((rows) * (ItemsPadHeight)));
                         }
                         else
                         {
@@ -2403,9 +2399,10 @@ FontStyle.Regular, GraphicsUnit.Point, ((byte)(0))))
                                                 {
                                                     e.Graphics.DrawString(it.Description, Font, System.Drawing.SystemBrushes.WindowText, xp + (ItemSize.Width - it.ImageSize.Width) / 2, yp + ItemSize.Height + 4);
                                                 }
-                                                // In vertical layout the date is drawn even when no
-                                                // file time was set.
-                                                e.Graphics.DrawString(it.FileTime.ToString("dd/MM/yyyy"), Font, (x == HoveredItem ? System.Drawing.SystemBrushes.WindowText : System.Drawing.SystemBrushes.GrayText), xp + (ItemSize.Width - it.ImageSize.Width) / 2, yp + ItemSize.Height + 22);
+                                                if (it.FileTime > System.DateTime.MinValue)
+                                                {
+                                                    e.Graphics.DrawString(it.FileTime.ToString("dd/MM/yyyy"), Font, (x == HoveredItem ? System.Drawing.SystemBrushes.WindowText : System.Drawing.SystemBrushes.GrayText), xp + (ItemSize.Width - it.ImageSize.Width) / 2, yp + ItemSize.Height + 22);
+                                                }
                                                 if (x == HoveredItem)
                                                 {
                                                     if (System.Windows.Forms.Control.MouseButtons == System.Windows.Forms.MouseButtons.Left)
@@ -2469,9 +2466,9 @@ FontStyle.Regular, GraphicsUnit.Point, ((byte)(0))))
                             }
                         }
                         xp += ItemsPadWidth;
-                        // Vertical layout wraps to a new row when the next image would pass the
-                        // right edge, and stops once rows start below the control.
-                        if (xp + ItemSize.Width > ClientSize.Width)
+                        // Vertical layout wraps to a new row after ColumnsInPage items, as the hit
+                        // test counts them, and stops once rows start below the control.
+                        if ((x + 1) % ColumnsInPage == 0)
                         {
                             xp = Padding.Left;
                             yp += ItemsPadHeight;

@@ -569,17 +569,15 @@ namespace ZuneFramework.Forms
         }
 
         /// <summary>
-        /// Matches by reference equality on object, so a boxed value type never matches. Other
-        /// items keep Current, so more than one item may end up Current.
+        /// Selects the first item whose Tag equals the given one and clears the others.
         /// </summary>
         public void SelectItemByTag(object tag)
         {
             foreach (var item in Items)
             {
-                if (item.Tag == tag)
+                if (Equals(item.Tag, tag))
                 {
-                    item.Current = true;
-                    Invalidate();
+                    SelectedItem = item;
                     return;
                 }
             }

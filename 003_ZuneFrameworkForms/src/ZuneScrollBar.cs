@@ -366,8 +366,8 @@ namespace ZuneFramework.Forms {
 		protected override void OnKeyDown(KeyEventArgs e)
 		{
 			this.Vanishing = false;
-			if (e.KeyCode == Keys.Next) this.Value -= this.PageSize;
-			if (e.KeyCode == Keys.Prior) this.Value += this.PageSize;
+			if (e.KeyCode == Keys.Next) this.Value += this.PageSize;
+			if (e.KeyCode == Keys.Prior) this.Value -= this.PageSize;
 			base.OnKeyDown(e);
 		}
 		

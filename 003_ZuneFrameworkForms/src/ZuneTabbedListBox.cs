@@ -606,11 +606,10 @@ namespace ZuneFramework.Forms
         {
             get
             {
-                // This is the index of the last fully visible row. It is clamped to ItemsCount,
-                // one past the last valid index, which the SelectedIndex setter ignores.
+                // This is the index of the last fully visible row, clamped to the last row.
                 Int32 Index = vScrollBar.Value + vScrollBar.PageSize - 1;
                 if (Index >= ItemsCount)
-                    Index = ItemsCount;
+                    Index = ItemsCount - 1;
                 return Index;
             }
         }
@@ -779,13 +778,11 @@ namespace ZuneFramework.Forms
                 {
                     width += this.Columns[i].CurrentRealWidth;
                     // The separator hit zone starts at each column's right edge and is
-                    // colSeparator pixels wide. Each zone shifts the running position by
-                    // colSeparator, which the header drawing and ColumnFromPoint do not add.
+                    // colSeparator pixels wide.
                     if ((p.X >= width) && (p.X <= (width + colSeparator)))
                     {
                         return i;
                     }
-                    width += colSeparator;
                 }
             }
             return -1;
@@ -1013,9 +1010,8 @@ namespace ZuneFramework.Forms
         {
             if (e.KeyData == Keys.Prior)
             {
-                // Page Up moves up by one row less than a page. It does nothing when the result is
-                // negative, because the setter rejects the value.
-                SelectedIndex -= vScrollBar.PageSize - 1;
+                // Page Up moves up by one row less than a page, and stops at row 0.
+                SelectedIndex = Math.Max(SelectedIndex - (vScrollBar.PageSize - 1), 0);
             }
             if (e.KeyData == Keys.Next)
             {
@@ -1023,7 +1019,7 @@ namespace ZuneFramework.Forms
                 // move a page further.
                 if (SelectedIndex == BottomVisibleItem)
                 {
-                    SelectedIndex += vScrollBar.PageSize - 1;
+                    SelectedIndex = Math.Min(SelectedIndex + vScrollBar.PageSize - 1, ItemsCount - 1);
                 }
                 else
                 {

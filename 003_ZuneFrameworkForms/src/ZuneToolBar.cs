@@ -217,7 +217,7 @@ namespace ZuneFramework.Forms
         /// <summary>
         /// The hit test uses default-image widths, and a separator gap counts toward the next item.
         /// With 32 px images and a separator of 8, X = 35 is past item 0 (35 ≥ 32) but below 40 +
-        /// 32, so it hits item 1. A point past the last item leaves HoverIndex unchanged.
+        /// 32, so it hits item 1. A point past the last item clears HoverIndex.
         /// </summary>
         protected override void OnMouseMove(MouseEventArgs e)
         {
@@ -236,6 +236,7 @@ namespace ZuneFramework.Forms
                     x += Items[i].DefaultImage.Width + itemSeparator;
                 }
             }
+            HoverIndex = -1;
             base.OnMouseMove(e);
         }
 
