@@ -123,9 +123,10 @@ namespace Tests
             Assert.Null(layer.Table);
             Assert.Equal(4, layer.Items[0].Parts[0].Points.Length);
 
-            map.FitToScreen(200, 100);
+            map.FitToScreen(50, 400);
             Assert.Equal(5f, map.Zoom);
-            Assert.Equal(new System.Drawing.PointF(-5, -20), map.Location);
+            System.Drawing.PointF topLeft = map.ScreenToMapLocation(new System.Drawing.Point(0, 0)), bottomRight = map.ScreenToMapLocation(new System.Drawing.Point(50, 400));
+            Assert.True(System.Drawing.RectangleF.FromLTRB(topLeft.X, topLeft.Y, bottomRight.X, bottomRight.Y).Contains(map.Bounds));
         }
 
         [Fact]

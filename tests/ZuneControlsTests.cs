@@ -153,19 +153,31 @@ namespace Tests
                 bar.DrawToBitmap(shot, new Rectangle(0, 0, 102, 12));
                 Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(30, 6).ToArgb());
                 Assert.Equal(Color.Blue.ToArgb(), shot.GetPixel(60, 6).ToArgb());
+                // The share is counted from the minimum: 70 of 20 to 120 is half.
+                bar.MinimumValue = 20;
+                bar.MaximumValue = 120;
+                bar.Value = 70;
+                bar.DrawToBitmap(shot, new Rectangle(0, 0, 102, 12));
+                Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(48, 6).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), shot.GetPixel(56, 6).ToArgb());
             }
         }
 
         [Fact]
         public void WorkingBarRepaintsOnlyWhileWorking()
         {
-            var bar = new ZuneWorkingBar { Size = new Size(200, 5) };
+            var bar = new ZuneWorkingBar { BarBackColor = Color.Red, BarForeColor = Color.Red, Size = new Size(200, 5) };
             int repaints = 0;
             bar.Invalidated += (s, e) => repaints++;
             using (Host(bar))
             {
                 Wait(300);
                 Assert.True(repaints > 2);
+                using (var shot = new Bitmap(200, 5))
+                {
+                    bar.DrawToBitmap(shot, new Rectangle(0, 0, 200, 5));
+                    Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(100, 2).ToArgb());
+                }
                 bar.Working = false;
                 Wait(100);
                 int stopped = repaints;
@@ -250,6 +262,21 @@ namespace Tests
                 Xdotool("type a");
                 Wait(500);
                 Assert.Equal("abc", search);
+
+                // With the search box off, KeyPreview left on by another control opens no prompt.
+                form.EnableSearchBox = false;
+                form.KeyPreview = true;
+                var box = new TextBox { Location = new Point(20, 100) };
+                form.Controls.Add(box);
+                int prompts = 0;
+                var timer = new Timer { Interval = 200 };
+                timer.Tick += delegate { foreach (var prompt in Application.OpenForms.OfType<ZuneOSDSearch>().ToList()) { prompts++; prompt.Close(); } };
+                timer.Start();
+                box.Focus();
+                Xdotool("type x");
+                timer.Dispose();
+                Assert.Equal(0, prompts);
+                Assert.Equal("x", box.Text);
             }
         }
 

@@ -1,4 +1,7 @@
+using System.Collections;
 using System.Drawing;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using ZuneFramework.Forms;
@@ -19,7 +22,7 @@ namespace Tests
         [Fact]
         public void FormOpensWithItsCaptionButtonsAndCloseButtonCloses()
         {
-            using (var form = new TestForm { Text = "Prova", Size = new Size(400, 300) })
+            using (var form = new TestForm { Text = "Prova", Size = new Size(400, 300), BackArrowMode = ZuneForm.BackArrowModes.DisplaySmall, BackArrowEnabled = false })
             {
                 bool closed = false;
                 form.FormClosed += (s, e) => closed = true;
@@ -27,10 +30,15 @@ namespace Tests
                 Application.DoEvents();
                 using (var shot = new Bitmap(form.Width, form.Height))
                     form.DrawToBitmap(shot, new Rectangle(Point.Empty, form.Size));
+                // The back button (id 4) keeps the state set before load.
+                object back = ((IEnumerable)typeof(ZuneForm).GetField("FakeButtons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Cast<object>().Single(b => (int)b.GetType().GetField("Id").GetValue(b) == 4);
+                Assert.False((bool)back.GetType().GetProperty("Enabled").GetValue(back));
 
                 form.ClickAt(new Point(form.Width - 60, 13));
                 Assert.False(closed);
-                form.ClickAt(new Point(form.Width - 22, 13));
+                // Moving the buttons down to the top bar leaves them where they were across.
+                form.MarkerKind = ZuneForm.MarkerKinds.TopBar;
+                form.ClickAt(new Point(form.Width - 22, 20));
                 Application.DoEvents();
                 Assert.True(closed);
             }

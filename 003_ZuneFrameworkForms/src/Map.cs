@@ -411,13 +411,12 @@ namespace ZuneFramework.Forms
         }
 
         /// <summary>
-        /// With this Location, Bounds.Left lands half a bounds width, times Zoom, to the right of
-        /// the screen's left edge. Bounds must have a positive width and height, or the zoom
-        /// becomes infinite or NaN.
+        /// Puts the bounds' top-left corner at the screen origin and zooms so that they fit. Bounds
+        /// must have a positive width and height, or the zoom becomes infinite or NaN.
         /// </summary>
         public void FitToScreen(int w, int h)
         {
-            this.Location = new PointF(this.Bounds.Left - this.Bounds.Width / 2, this.Bounds.Top);
+            this.Location = new PointF(this.Bounds.Left, this.Bounds.Top);
             this.Zoom = GetFitScale(w, h);
         }
         /// <summary>

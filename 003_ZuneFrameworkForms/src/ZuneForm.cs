@@ -87,7 +87,7 @@ namespace ZuneFramework.Forms
                 set
                 {
                     this.size = value;
-                    asize = new Size(Owner.Width - this.location.X + this.size.Width, Owner.Height - this.location.Y - this.size.Height);
+                    asize = new Size(Owner.Width - this.location.X - this.size.Width, Owner.Height - this.location.Y - this.size.Height);
                 }
             }
 
@@ -101,7 +101,7 @@ namespace ZuneFramework.Forms
                 {
                     this.location = value;
                     alocation = location;
-                    asize = new Size(Owner.Width - this.location.X + this.size.Width, Owner.Height - this.location.Y - this.size.Height);
+                    asize = new Size(Owner.Width - this.location.X - this.size.Width, Owner.Height - this.location.Y - this.size.Height);
                 }
             }
 
@@ -259,7 +259,7 @@ namespace ZuneFramework.Forms
 
                         FakeButton BtnY = new FakeButton(this);
                         BtnY.Size = new Size(11, 11);
-                        BtnY.Location = new Point(Width - 6, offTop);
+                        BtnY.Location = new Point(Width - 28, offTop);
                         BtnY.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
                         BtnY.DefaultImage = Resources.button_close; BtnY.HoverImage = Resources.button_close_hover;
                         BtnY.Id = 1;
@@ -293,7 +293,7 @@ namespace ZuneFramework.Forms
 
                         FakeButton BtnOptions = new FakeButton(this);
                         BtnOptions.Size = new Size(14, 14);
-                        BtnOptions.Location = new Point(Width - 66, offTop);
+                        BtnOptions.Location = new Point(Width - 94, offTop);
                         BtnOptions.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
                         BtnOptions.DefaultImage = Resources.options; BtnOptions.HoverImage = Resources.options_hover;
                         BtnOptions.Id = 5;
@@ -745,10 +745,8 @@ namespace ZuneFramework.Forms
 
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
-            // Ctrl combinations are skipped so shortcuts do not open the prompt. This path does
-            // not check EnableSearchBox. Without KeyPreview, it only sees keys while the form
-            // itself has focus.
-            if (!(ModifierKeys).HasFlag(Keys.Control))
+            // Ctrl combinations are skipped so shortcuts do not open the prompt.
+            if (EnableSearchBox && !(ModifierKeys).HasFlag(Keys.Control))
             {
                 if (char.IsLetterOrDigit(e.KeyChar) || char.IsPunctuation(e.KeyChar) || char.IsSeparator(e.KeyChar))
                 {
@@ -783,7 +781,7 @@ namespace ZuneFramework.Forms
                 {
                     FakeButton BtnY = new FakeButton(this);
                     BtnY.Size = new Size(11, 11);
-                    BtnY.Location = new Point(Width - 6, offTop);
+                    BtnY.Location = new Point(Width - 28, offTop);
                     BtnY.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
                     BtnY.DefaultImage = Resources.button_close; BtnY.HoverImage = Resources.button_close_hover;
                     BtnY.Id = 1;
@@ -794,7 +792,7 @@ namespace ZuneFramework.Forms
                 {
                     FakeButton BtnB = new FakeButton(this);
                     BtnB.Size = new Size(11, 11);
-                    BtnB.Location = new Point(Width - 26, offTop);
+                    BtnB.Location = new Point(Width - 48, offTop);
                     BtnB.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
                     // The maximize image reflects the starting WindowState; OnMouseUp swaps it on
                     // each toggle.
@@ -807,7 +805,7 @@ namespace ZuneFramework.Forms
                 {
                     FakeButton BtnC = new FakeButton(this);
                     BtnC.Size = new Size(11, 11);
-                    BtnC.Location = new Point(Width - 46, offTop);
+                    BtnC.Location = new Point(Width - 68, offTop);
                     BtnC.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
                     BtnC.DefaultImage = Resources.button_iconize; BtnC.HoverImage = Resources.button_iconize_hover;
                     BtnC.Id = 3;
@@ -818,7 +816,7 @@ namespace ZuneFramework.Forms
                 {
                     FakeButton BtnOptions = new FakeButton(this);
                     BtnOptions.Size = new Size(14, 14);
-                    BtnOptions.Location = new Point(Width - 66, offTop);
+                    BtnOptions.Location = new Point(Width - 94, offTop);
                     BtnOptions.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
                     BtnOptions.DefaultImage = Resources.options; BtnOptions.HoverImage = Resources.options_hover;
                     BtnOptions.Id = 5;
@@ -832,7 +830,7 @@ namespace ZuneFramework.Forms
                     BtnBackSmall.Location = new Point(5, 50);
                     BtnBackSmall.Anchor = (AnchorStyles.Top | AnchorStyles.Left);
                     BtnBackSmall.DefaultImage = Resources.back_small_enabled; BtnBackSmall.HoverImage = Resources.back_small_hover; BtnBackSmall.DisabledImage = Resources.back_small_disabled;
-                    BtnBackSmall.Enabled = true;
+                    BtnBackSmall.Enabled = backArrowEnabled;
                     BtnBackSmall.Id = 4;
                     FakeButtons.Add(BtnBackSmall);
                 }
@@ -854,12 +852,13 @@ namespace ZuneFramework.Forms
         }
 
         /// <summary>
-        /// The low word of lParam is X and the high word is Y.
+        /// The low word of lParam is X and the high word is Y, each sign-extended, so points on
+        /// monitors left of or above the primary one stay negative.
         /// </summary>
         Point PointFromLParam(IntPtr lParam)
         {
-            int x = lParam.ToInt32() & 0xffff;
-            int y = (int)((lParam.ToInt32() & 0xffff0000) >> 16);
+            int x = (short)(lParam.ToInt32() & 0xffff);
+            int y = (short)((lParam.ToInt32() >> 16) & 0xffff);
             return new Point(x, y);
         }
 

@@ -1027,9 +1027,9 @@ namespace ZuneFramework.Forms
 
         private System.Drawing.Point PointFromLParam(IntPtr lParam)
         {
-            // The low word is x and the high word y, both read unsigned (0..65535).
-            int x = lParam.ToInt32() & 0xFFFF;
-            int y = (int)(((uint)(lParam.ToInt32() & 0xFFFF0000)) >> 16);
+            // The low word is x and the high word y, each sign-extended by the cast to short.
+            int x = (short)(lParam.ToInt32() & 0xFFFF);
+            int y = (short)((lParam.ToInt32() >> 16) & 0xFFFF);
             return new System.Drawing.Point(x, y);
         }
 
@@ -1190,9 +1190,9 @@ namespace ZuneFramework.Forms
                 Form f = ParentForm.Owner;
                 ParentForm.Owner = null;
                 f.Close();
-                // Restores the saved border style, but the window always returns to Normal.
+                // Restores the saved border style and window state.
                 ParentForm.FormBorderStyle = pbbs;
-                ParentForm.WindowState = FormWindowState.Normal;
+                ParentForm.WindowState = pwss;
                 Select();
             }
         }

@@ -96,15 +96,16 @@ namespace ZuneFramework.Forms
 			// border rect
 			e.Graphics.DrawRectangle(borderPen, 1, 1, Width - 3, Height - 3);
 			
-			// Only the border is drawn when the maximum is zero or less, so the division below
-			// never divides by zero.
-			if (maxValue <= 0f) return;
+			// Only the border is drawn when the maximum is not above the minimum, so the division
+			// below never divides by zero.
+			if (maxValue <= minValue) return;
 			
-			// This is a fraction of MaximumValue. For example, Width 102 and Value 40 of 100 give
-			// pc 0.4: the bar covers x 2 to 42 and the background covers the remaining 58 px.
-			float pc = (float)currentValue / maxValue;
+			// This is the share between MinimumValue and MaximumValue. For example, Width 102 and
+			// Value 40 of 0 to 100 give pc 0.4: the bar covers x 2 to 42 and the background covers
+			// the remaining 58 px.
+			float pc = (currentValue - minValue) / (maxValue - minValue);
 			
-			if (currentValue > 0f)
+			if (pc > 0f)
 				e.Graphics.FillRectangle(barBrush, 2f, 2f, (Width - 2) * pc, Height - 4);
 			
 			e.Graphics.FillRectangle(backBrush, 2 + (Width - 2) * pc, 2, Width - 4 - (Width - 2) * pc, Height - 4);

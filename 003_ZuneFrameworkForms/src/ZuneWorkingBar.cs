@@ -100,9 +100,7 @@ namespace ZuneFramework.Forms
         {
             if (Width > 0 && Height > 0)
             {
-                // This uses the control's BackColor and ForeColor, not the BarBackColor and
-                // BarForeColor values.
-                backBrush = new LinearGradientBrush(new Point(0, 0), new Point(Width, Height), this.BackColor, this.ForeColor);
+                backBrush = new LinearGradientBrush(new Point(0, 0), new Point(Width, Height), backColor, foreColor);
             }
             base.OnResize(e);
         }

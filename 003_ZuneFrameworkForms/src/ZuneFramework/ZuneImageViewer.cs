@@ -825,8 +825,8 @@ namespace ZuneFramework
 						bFullScreen = value;
 						if (bFullScreen)
 						{
-							// The border style is saved here and restored when leaving full
-							// screen.
+							// The border style and window state are saved here and restored
+							// when leaving full screen.
 							pbbs = ParentForm.FormBorderStyle;
 							pwss = ParentForm.WindowState;
 							ParentForm.WindowState = FormWindowState.Maximized;
@@ -853,7 +853,7 @@ namespace ZuneFramework
 							ParentForm.Owner = null;
 							owner.Close();
 							ParentForm.FormBorderStyle = pbbs;
-							ParentForm.WindowState = FormWindowState.Normal;
+							ParentForm.WindowState = pwss;
 							this.Focus();
 						}
 					}
