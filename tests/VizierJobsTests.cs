@@ -43,6 +43,7 @@ namespace Tests
 
         public void Dispose()
         {
+            if (answer != null) answer.Dispose();
             main.Close();
             main.Dispose();
             Settings.Default.Reset();
@@ -104,6 +105,23 @@ namespace Tests
                 }
                 tree.SelectedNode = node;
                 dialog.AcceptButton.PerformClick();
+            };
+            timer.Start();
+        }
+
+        // Answers the next message box and keeps its title.
+        private readonly List<string> messages = new List<string>();
+        private Timer answer;
+        private void AnswerMessage()
+        {
+            var timer = answer = new Timer { Interval = 200 };
+            timer.Tick += delegate
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                if (box == null) return;
+                timer.Dispose();
+                messages.Add(box.Text);
+                box.AcceptButton.PerformClick();
             };
             timer.Start();
         }
@@ -189,16 +207,30 @@ namespace Tests
             plate.Text = "ab123cd";
             Assert.Equal("ab123cd", ((YuvExtData)Detail.CurrentItem.Tag).Plate);
 
+            // A failed lookup is shown and puts back the location typed for the frames at this
+            // spot; a frame loaded with no location of its own leaves theirs alone.
             int port = 18000 + Process.GetCurrentProcess().Id % 1000;
+            var location = Detail.Controls.Find("txLoc", true).Single();
+            var label = Detail.Controls.Find("labelLoc", true).Single();
+            location.Text = "Via Roma";
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+            AnswerMessage();
+            Point p = ScreenOf(label, 5, 5);
+            Xdotool(string.Format("mousemove {0} {1} click 1", p.X, p.Y));
+            Assert.Equal("Indirizzo", messages.Single());
+            ((YuvExtData)Slider.ItemsAsArray()[1].Tag).Location = "";
+            Detail.Controls.Find("imageViewer", true).Single().Focus();
+            Xdotool("key Right");
+            Assert.Equal("2.yuv", Detail.CurrentItem.Filename);
+            Assert.Equal("Via Roma", ((YuvExtData)Slider.ItemsAsArray()[0].Tag).Location);
+            Xdotool("key Left");
+
             string server = Path.Combine(Path.GetDirectoryName(typeof(VizierJobsTests).Assembly.Location), "..", "..", "..", "..", "stubs", "BingLocations", "bin", "Debug", "net48", "BingLocations.exe");
             using (var bing = Process.Start(new ProcessStartInfo("mono", "\"" + server + "\" " + port) { UseShellExecute = false, RedirectStandardOutput = true }))
             {
                 bing.StandardOutput.ReadLine();
-                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
                 try
                 {
-                    var label = Detail.Controls.Find("labelLoc", true).Single();
-                    Point p = ScreenOf(label, 5, 5);
                     Xdotool(string.Format("mousemove {0} {1} click 1", p.X, p.Y));
                 }
                 finally
@@ -206,7 +238,7 @@ namespace Tests
                     bing.Kill();
                 }
             }
-            Assert.Equal("Piazza del Duomo (Milano)", Detail.Controls.Find("txLoc", true).Single().Text);
+            Assert.Equal("Piazza del Duomo (Milano)", location.Text);
             Assert.Equal("Piazza del Duomo (Milano)", ((YuvExtData)Detail.CurrentItem.Tag).Location);
         }
 
@@ -312,9 +344,32 @@ namespace Tests
         }
 
         [Fact]
+        public void AnExportThatFailsIsShownAndClosesItsArchive()
+        {
+            File.Delete(Path.Combine(folder, "sub", "2.yuv"));
+            string zip = Path.Combine(MapTests.NewFolder(), "out.zip");
+            AnswerMessage();
+            List.ExportAlltemsSingleZIP(zip);
+            WaitFor(() => messages.Count == 1);
+            using (var archive = ZipFile.OpenRead(zip))
+                Assert.Equal(new[] { "1.xml" }, archive.Entries.Select(e => e.FullName));
+
+            Slider.SelectAndShowItem(Slider.ItemsAsArray()[1]);
+            AnswerMessage();
+            List.ExportSelectedItems(folder, MapTests.NewFolder());
+            WaitFor(() => messages.Count == 2);
+            AnswerMessage();
+            List.PDFAllItems(Path.Combine(MapTests.NewFolder(), "out.pdf"));
+            WaitFor(() => messages.Count == 3);
+            Assert.Equal(new[] { "Esporta", "Esporta", "Esporta" }, messages);
+        }
+
+        [Fact]
         public void PdfExportWritesOnePagePerFrame()
         {
             string pdf = Path.Combine(MapTests.NewFolder(), "out.pdf");
+            // With no viewer for the file, opening it is shown as an error.
+            AnswerMessage();
             List.PDFAllItems(pdf);
             WaitFor(() => File.Exists(pdf) && new FileInfo(pdf).Length > 0);
             Wait(500);

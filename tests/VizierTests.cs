@@ -148,5 +148,23 @@ namespace Tests
                 }
             }
         }
+
+        [Fact]
+        public void GrayscaleIsTheLuminanceOfIndexedAndUnusedAlphaPixels()
+        {
+            using (var indexed = new Bitmap(2, 1, System.Drawing.Imaging.PixelFormat.Format8bppIndexed))
+            using (var rgb = new Bitmap(2, 1, System.Drawing.Imaging.PixelFormat.Format32bppRgb))
+            {
+                var palette = indexed.Palette;
+                palette.Entries[0] = Color.Red;
+                indexed.Palette = palette;
+                var bits = rgb.LockBits(new Rectangle(0, 0, 2, 1), System.Drawing.Imaging.ImageLockMode.WriteOnly, rgb.PixelFormat);
+                System.Runtime.InteropServices.Marshal.Copy(new byte[] { 0, 0, 255, 0, 0, 0, 255, 0 }, 0, bits.Scan0, 8);
+                rgb.UnlockBits(bits);
+                foreach (var source in new[] { indexed, rgb })
+                    using (var gray = ImageViewer.ColorToGrayscale(source))
+                        Assert.Equal(76, gray.GetPixel(0, 0).R);
+            }
+        }
     }
 }

@@ -69,10 +69,20 @@ namespace Vizier_XML
             PixelFormat pfSrc = bmp.PixelFormat;
             if (pfSrc == PixelFormat.Format8bppIndexed)          //our work is already done -> just clone the image
             {
-                // The clone keeps the source's index values, and the gray palette makes each index
-                // read as that gray level.
+                // The clone keeps the source's index values, so each one is replaced by the
+                // luminance of its source palette colour, which the gray palette reads as that level.
+                Color[] srcPal = bmp.Palette.Entries;
                 rBmp = (Bitmap)bmp.Clone();
                 rBmp.Palette = sPal;
+                BitmapData bdIdx = rBmp.LockBits(new Rectangle(0, 0, w, h), ImageLockMode.ReadWrite, pfSrc);
+                byte* pIdx = (byte*)bdIdx.Scan0.ToPointer();
+                for (int y = 0; y < h; y++)
+                    for (int x = 0; x < w; x++)
+                    {
+                        Color c = srcPal[pIdx[y * bdIdx.Stride + x]];
+                        pIdx[y * bdIdx.Stride + x] = (byte)(c.R * 0.299f + c.G * 0.587f + c.B * 0.114f);
+                    }
+                rBmp.UnlockBits(bdIdx);
                 return rBmp;
             }
 
@@ -96,12 +106,12 @@ namespace Vizier_XML
             byte* pSrc = (byte*)bdSrc.Scan0.ToPointer();       //source pointer
             byte* pDst = (byte*)bdDst.Scan0.ToPointer();       //destination pointer
 
-            if (bppSrc == 3)             //source bitmap has no alpha channel
+            if (bppSrc == 3 || pfSrc == PixelFormat.Format32bppRgb)             //source bitmap has no alpha channel
             {
                 // GDI+ stores pixels as B, G, R, so offset 2 is red. The byte cast truncates, so
                 // pure red gives 255 × 0.299 = 76.2, stored as 76.
                 for (int y = 0; y < h; y++)
-                    for (int x = 0, xs = 0; x < w; x++, xs += 3)
+                    for (int x = 0, xs = 0; x < w; x++, xs += bppSrc)
                         //formula for grayscale: greyscale value is a weighted sum of the three color channels
                         // ( greyscale = r * 0.299 + g * 0.587 + b * 0.114 )
                         // alpha channel is dropped during convertion
@@ -109,7 +119,6 @@ namespace Vizier_XML
             }
             else                         //source bitmap has alpha channel
             {
-                // Format32bppRgb also takes this path, so its fourth byte is used as alpha.
                 for (int y = 0; y < h; y++)
                     for (int x = 0, xs = 0; x < w; x++, xs += 4)
                         //if the image has an alpha channel, then compute greyscale ccolor of a pixel depending on its alpha value

@@ -215,8 +215,9 @@ namespace Vizier_XML
         {
             UseWaitCursor = true;
 
-            // Cleared first, so a failed lookup leaves the box empty rather than showing an
-            // address from another frame.
+            // Cleared first, so the box shows no address from another frame while it waits. A
+            // failed lookup puts the text back and says so.
+            string typed = txLoc.Text;
             txLoc.Text = string.Empty;
 
             try
@@ -239,8 +240,7 @@ namespace Vizier_XML
                                      yuv.LongitudeAsDouble.ToString().Replace(",", "."),
                                      key});
                     // XmlTextReader fetches the URL and reads it in a stream on the UI thread, so
-                    // the form waits until the service answers or fails. Any failure is swallowed
-                    // by the catch below, and txLoc stays empty.
+                    // the form waits until the service answers or fails.
                     XmlTextReader r = new XmlTextReader(q);
                     r.DtdProcessing = DtdProcessing.Ignore;
                     string addr = "";
@@ -298,8 +298,11 @@ namespace Vizier_XML
                     txLoc.Text = addr;
                 }
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                txLoc.Text = typed;
+                ZuneFramework.Forms.ZuneMessageBox.Show(this, "Ricerca indirizzo non riuscita:\r\n" + ex.Message, "Indirizzo");
+            }
             finally { UseWaitCursor = false; }
         }
 
@@ -518,10 +521,13 @@ namespace Vizier_XML
 
         /// <summary>
         /// Arrow keys browse the frames, Escape goes back to the file list, and Delete removes the
-        /// frame after confirmation. Every key is still passed to the base class afterwards.
+        /// frame after confirmation, except while a text box is being edited. Every key is still
+        /// passed to the base class afterwards.
         /// </summary>
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
+            if (ActiveControl is TextBoxBase && keyData != Keys.Escape)
+                return base.ProcessCmdKey(ref msg, keyData);
             if (keyData == Keys.Right)
             {
                 imageViewer_ImageNext(null, false);
@@ -596,8 +602,8 @@ namespace Vizier_XML
         }
 
         /// <summary>
-        /// currentItem is cleared while the file loads, so the TextChanged handlers make no changes
-        /// to the previous item's data while the fields are filled.
+        /// currentItem is cleared while the file loads and the fields are filled, so the TextChanged
+        /// handlers change neither the previous item's data nor the frames at the same spot.
         /// </summary>
         private void LoadImage(ImageItem item)
         {
@@ -605,7 +611,6 @@ namespace Vizier_XML
             yuv = new YUVImage();
             yuv.LoadYUV(item.OriginalFileName);
 
-            currentItem = item;
             lbDate.Text = string.Format("{0:dddd, dd/MM/yyyy HH:mm:ss}", yuv.When);
             imageViewer.Text = yuv.Serial;
             lbDevice.Text = string.Format("{0} {1}", yuv.Instrument, yuv.Serial);
@@ -625,6 +630,7 @@ namespace Vizier_XML
                 txLoc.Text = string.IsNullOrEmpty(dt.Location) ? string.Empty : dt.Location;
                 txPlate.Text = string.IsNullOrEmpty(dt.Plate) ? string.Empty : dt.Plate;
             }
+            currentItem = item;
 
             imageViewer.Image =  yuv.RaiseContrast(contrast, brightness, gamma);
             mapControl1.CenterPoint = new GeoPoint(yuv.LatitudeAsDouble, yuv.LongitudeAsDouble);

@@ -31,12 +31,13 @@ namespace Vizier_XML
 
         /// <summary>
         /// This runs on a new thread and returns at once, so the caller is not told when the
-        /// archive is finished. Any exception ends the export with no message.
+        /// archive is finished. An exception ends the export, closes the archive and is shown.
         /// </summary>
         public void ExportSelectedItemsSingleZIP(string zipFile)
         {
             new Thread(() =>
             {
+                Zip zip = null;
                 try
                 {
                     // The selection is copied to an array, so the items exported are the ones
@@ -50,7 +51,6 @@ namespace Vizier_XML
                         var item = items[i];
                         newi.Add(item);
                     }
-                    Zip zip = null;
                     // When NoExportXML is set, no archive is created. zip stays null but is still
                     // passed to SaveXMLFile for every frame, and it is closed only if it was
                     // created.
@@ -90,8 +90,11 @@ namespace Vizier_XML
                     }
                     MainFrame.MainWindow.ProgressBarValue = 0;
                 }
-                catch
+                catch (Exception ex)
                 {
+                    if (zip != null)
+                        zip.Close();
+                    ExportFailed(ex);
                 }
             }
             ).Start();
@@ -105,6 +108,7 @@ namespace Vizier_XML
         {
             new Thread(() =>
             {
+                Zip zip = null;
                 try
                 {
                     var items = zuneImagesGroupSlider1.Items.items.ToArray();
@@ -116,7 +120,6 @@ namespace Vizier_XML
                         var item = items[i];
                         newi.Add(item);
                     }
-                    Zip zip = null;
                     if (!Properties.Settings.Default.NoExportXML)
                     {
                         zip = new Zip();
@@ -148,8 +151,11 @@ namespace Vizier_XML
                     }
                     MainFrame.MainWindow.ProgressBarValue = 0;
                 }
-                catch
+                catch (Exception ex)
                 {
+                    if (zip != null)
+                        zip.Close();
+                    ExportFailed(ex);
                 }
             }
             ).Start();
@@ -163,44 +169,51 @@ namespace Vizier_XML
         {
             new Thread(() =>
             {
-                var items = zuneImagesGroupSlider1.SelectedItems.ToArray();
-                MainFrame.MainWindow.ProgressMinValue = 0;
-                MainFrame.MainWindow.ProgressMaxValue = items.Length;
-                for (int i = 0; i < items.Length; i++)
+                try
                 {
-                    MainFrame.MainWindow.ProgressBarValue = i;
-                    var item = items[i];
-
-                    // Precondition: every OriginalFileName starts with impFolder, or Substring
-                    // throws or cuts in the wrong place. impFolder should end with a separator.
-                    // For example, "C:\in\" and "C:\in\a\1.yuv" give "a\1.yuv", which Path.Combine
-                    // puts under expFolder. A relPath that starts with "\" is rooted, and
-                    // Path.Combine then returns it without expFolder.
-                    string relPath = item.OriginalFileName.Substring(impFolder.Length);
-                    string expFile = Path.Combine(expFolder, relPath);
-
-                    using (YUVImage yuv = new YUVImage())
+                    var items = zuneImagesGroupSlider1.SelectedItems.ToArray();
+                    MainFrame.MainWindow.ProgressMinValue = 0;
+                    MainFrame.MainWindow.ProgressMaxValue = items.Length;
+                    for (int i = 0; i < items.Length; i++)
                     {
-                        yuv.LoadYUV(item.OriginalFileName);
-                        var yuvTag = item.Tag as ZuneFramework.Extensions.YuvExtData;
-                        if (yuvTag != null)
-                        {
-                            yuv.Agent = ImagesDetailView.Agente;
-                            yuv.Location = yuvTag.Location;
-                            yuv.Plate = yuvTag.Plate;
-                        }
+                        MainFrame.MainWindow.ProgressBarValue = i;
+                        var item = items[i];
 
-                        yuv.SaveXMLFile(expFile);
+                        // Precondition: every OriginalFileName starts with impFolder, or Substring
+                        // throws or cuts in the wrong place. impFolder should end with a separator.
+                        // For example, "C:\in\" and "C:\in\a\1.yuv" give "a\1.yuv", which Path.Combine
+                        // puts under expFolder. A relPath that starts with "\" is rooted, and
+                        // Path.Combine then returns it without expFolder.
+                        string relPath = item.OriginalFileName.Substring(impFolder.Length);
+                        string expFile = Path.Combine(expFolder, relPath);
+
+                        using (YUVImage yuv = new YUVImage())
+                        {
+                            yuv.LoadYUV(item.OriginalFileName);
+                            var yuvTag = item.Tag as ZuneFramework.Extensions.YuvExtData;
+                            if (yuvTag != null)
+                            {
+                                yuv.Agent = ImagesDetailView.Agente;
+                                yuv.Location = yuvTag.Location;
+                                yuv.Plate = yuvTag.Plate;
+                            }
+
+                            yuv.SaveXMLFile(expFile);
+                        }
                     }
+                    MainFrame.MainWindow.ProgressBarValue = 0;
                 }
-                MainFrame.MainWindow.ProgressBarValue = 0;
+                catch (Exception ex)
+                {
+                    ExportFailed(ex);
+                }
             }
             ).Start();
         }
 
         /// <summary>
         /// This is the same as ExportSelectedItems, but for every listed item. An exception stops
-        /// the remaining frames with no message.
+        /// the remaining frames and is shown.
         /// </summary>
         public void ExportAllItems(string impFolder, string expFolder)
         {
@@ -235,8 +248,9 @@ namespace Vizier_XML
                     }
                     MainFrame.MainWindow.ProgressBarValue = 0;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    ExportFailed(ex);
                 }
             }
             ).Start();
@@ -303,8 +317,9 @@ namespace Vizier_XML
                         pdfDocumentRenderer.PdfDocument.Save(expFile);
                         Process.Start(expFile);
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        ExportFailed(ex);
                     }
                     finally
                     {
@@ -373,8 +388,9 @@ namespace Vizier_XML
                         pdfDocumentRenderer.PdfDocument.Save(expFile);
                         Process.Start(expFile);
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        ExportFailed(ex);
                     }
                     finally
                     {
@@ -386,6 +402,15 @@ namespace Vizier_XML
             catch
             {
             }
+        }
+
+        /// <summary>
+        /// Tells the user, on the main window's thread, that an export or the opening of its file
+        /// failed.
+        /// </summary>
+        private static void ExportFailed(Exception ex)
+        {
+            MainFrame.MainWindow.BeginInvoke(new MethodInvoker(() => ZuneMessageBox.Show(MainFrame.MainWindow, "Errore durante l'esportazione:\r\n" + ex.Message, "Esporta")));
         }
 
         private void zuneImagesGroupSlider1_CustomItemTitle(object sender, ZuneImagesGroupSlider.FieldArg arg)

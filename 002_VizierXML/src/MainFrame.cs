@@ -171,8 +171,7 @@ namespace Vizier_XML
                             sf.Filter = "PDF|*.pdf||";
                             if (sf.ShowDialog() == DialogResult.OK)
                             {
-                                // Export errors are swallowed here, and no message reaches the
-                                // user.
+                                // The export runs on its own thread, which shows its errors.
                                 try
                                 {
                                     ifv.PDFSelectedItems(sf.FileName);

@@ -339,6 +339,7 @@ namespace Vizier_XML
         {
             try
             {
+				bImaSaving = true;
 				Properties.Settings.Default.MapCache = Convert.ToInt32(txCache.EditValue);
 				Properties.Settings.Default.Save();
 			}
@@ -347,6 +348,7 @@ namespace Vizier_XML
 				// Input that cannot convert to Int32 is reverted to the stored size.
 				txCache.EditValue = Properties.Settings.Default.MapCache;
             }
+			bImaSaving = false;
 
 		}
 
