@@ -96,6 +96,13 @@ namespace Tests
                 Assert.Equal(new[] { true, false }, menu.Items.Select(i => i.Current));
                 menu.SelectionMode = ZuneMenuPanel.SelectMode.ClickItem;
                 Assert.Equal(-1, menu.SelectedItemIndex);
+                // Right-aligned, the last item ends at the edge of the new width.
+                menu.ItemsAlignment = ZuneMenuPanel.Alignment.Right;
+                menu.Width = 700;
+                Click(menu, menu.Width - second.Width / 2, 20);
+                Assert.Equal(new[] { 2, 2 }, clicked);
+                menu.Items[0].Dispose();
+                Assert.False(menu.IsDisposed);
             }
         }
 
@@ -113,8 +120,20 @@ namespace Tests
                 bar.Focus();
                 Xdotool("key Next");
                 Xdotool("key Prior");
+                Assert.Equal(new[] { 50, 81, 0, 20, 0 }, scrolls);
+                // The thumb follows the pointer: 50 of 200 px over a range of 100.
+                Point p = bar.PointToScreen(new Point(5, 10));
+                Xdotool(string.Format("mousemove {0} {1} mousedown 1 mousemove {0} {2} mousemove {0} {3} mouseup 1", p.X, p.Y, p.Y + 25, p.Y + 50));
+                Assert.Equal(25, bar.Value);
+                // A minimum below the maximum moves the range and the thumb's track with it.
+                bar.MinValue = 50;
+                bar.MinValue = 100;
+                bar.Value = 70;
+                Assert.Equal(new[] { 50, 70 }, new[] { bar.MinValue, bar.Value });
+                bar.Value = 50;
+                Xdotool(string.Format("mousemove {0} {1} mousedown 1 mousemove {0} {2} mousemove {0} {3} mouseup 1", p.X, p.Y, p.Y + 10, p.Y + 20));
+                Assert.Equal(55, bar.Value);
             }
-            Assert.Equal(new[] { 50, 81, 0, 20, 0 }, scrolls);
         }
 
         [Fact]
@@ -138,6 +157,9 @@ namespace Tests
                 Assert.Equal(new[] { 2, 2, 1 }, clicked);
                 Click(bar, 150, 10);
                 Assert.Equal(-1, bar.HoverIndex);
+                bar.Items[0] = new ZuneToolBar.ZuneToolBarItem { Id = 3, ItemIndex = 0 };
+                Click(bar, 10, 10);
+                Assert.Equal(new[] { 2, 2, 1, 3 }, clicked);
             }
         }
 
@@ -240,6 +262,15 @@ namespace Tests
                 Assert.Same(second, settings.SelectedPage);
                 Assert.True(second.Visible);
                 Assert.Equal(new[] { "-Generale", "+Licenza" }, events);
+                // Pages replaced or removed through Items change the list and the panel too.
+                var third = new ZuneSettingPage { Caption = "Nuova" };
+                settings.Items[0] = third;
+                settings.Items.Remove(second);
+                Assert.Equal(new[] { third }, ((ZuneSettingListBox)list).Items);
+                Assert.Null(second.Parent);
+                Click(list, 40, 9);
+                Assert.Same(third, settings.SelectedPage);
+                Assert.True(third.Visible);
             }
         }
 
@@ -458,14 +489,19 @@ namespace Tests
             var list = GroupList();
             var events = new List<string>();
             list.ItemClick += (s, arg) => events.Add(string.Format("click {0} {1} {2} {3}", arg.Group.GroupName, arg.Index, arg.Item is System.Data.DataRow ? ((System.Data.DataRow)arg.Item)["name"] : arg.Item, arg.PrimaryKey));
-            list.ItemCheckbox += (s, arg) => events.Add(string.Format("check {0} {1}", ((System.Data.DataRow)arg.Item)["name"], arg.Checked));
+            list.ItemCheckbox += (s, arg) => events.Add(string.Format("check {0} {1} {2}", ((System.Data.DataRow)arg.Item)["name"], arg.Checked, arg.PrimaryKey));
             using (Host(list))
             {
                 Click(list, 10, 3 * 18 + 9);
                 Click(list, 40, 5 * 18 + 9);
                 Click(list, 5, 7 * 18 + 9);
                 Click(list, 40, 8 * 18 + 9);
-                Assert.Equal(new[] { "click Collegamenti 1 due 0", "click Opzioni -1  0", "check alfa 1", "click Opzioni 1 beta 9" }, events);
+                // The box cycles from the row's own state, which a resize keeps.
+                Click(list, 5, 7 * 18 + 9);
+                list.Height += 18;
+                Wait(300);
+                Click(list, 5, 7 * 18 + 9);
+                Assert.Equal(new[] { "click Collegamenti 1 due 0", "click Opzioni -1  0", "check alfa 1 7", "click Opzioni 1 beta 9", "check alfa 2 7", "check alfa 0 7" }, events);
             }
         }
 

@@ -339,6 +339,7 @@ namespace ZuneFramework.Forms {
         /// no hand cursor and draw nothing.
         /// </summary>
         public void Recalculate() {
+            var previous = Items.ToArray();
             Items.Clear();
             foreach (var gi in groupitems) {
                 Items.Add(new Item(gi, -1));
@@ -355,6 +356,9 @@ namespace ZuneFramework.Forms {
                             item1.IndexValue = ToInt32((obj as DataRowView)[gi.IndexField]);
                         }
                     }
+                    // An entry keeps the check box state it had before the rebuild.
+                    var was = Array.Find(previous, p => p.GroupOwner == gi && p.GroupIndex == i);
+                    if (was != null) item1.Checked = was.Checked;
                     Items.Add(item1);
                 }
                 Items.Add(new Item(null, 0));
@@ -622,6 +626,8 @@ namespace ZuneFramework.Forms {
                             arg.Group = Items[ii].GroupOwner;
                             arg.Index = Items[ii].GroupIndex;
                             if (arg.Index >= 0) arg.Item = Items[ii].GroupOwner.GetItemObject(arg.Index);
+                            arg.Checked = Items[ii].Checked;
+                            arg.PrimaryKey = Items[ii].IndexValue;
                             arg.SwitchChecked();
                             ItemCheckbox(this, arg);
                             // The row keeps whatever state the handler leaves in arg.Checked, so a

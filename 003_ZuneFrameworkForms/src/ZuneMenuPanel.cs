@@ -226,6 +226,7 @@ namespace ZuneFramework.Forms
                 if (itemsAlignment != value)
                 {
                     itemsAlignment = value;
+                    RecalculatePositions();
                     Invalidate();
                 }
             }
@@ -319,9 +320,9 @@ namespace ZuneFramework.Forms
             {
                 if (timer == null)
                 {
-                    // System.Timers.Timer raises Elapsed on a pool thread, not the UI thread; the
-                    // handler only changes ints and calls Invalidate.
-                    timer = new System.Timers.Timer(30);
+                    // Elapsed is raised on the UI thread through the panel, where the items,
+                    // their layout and painting are used.
+                    timer = new System.Timers.Timer(30) { SynchronizingObject = this };
                     timer.Elapsed += (sender, e) => {
                         var redraw = false;
                         for (var i = 0; i < Items.Count; i++)
@@ -711,6 +712,8 @@ namespace ZuneFramework.Forms
             // A resize returns the strip to its unscrolled start; a negative offset may no longer
             // fit the new width.
             if (Offset < 0) { Offset = 0; Invalidate(); }
+            // Right-aligned items start from the new width.
+            RecalculatePositions();
             base.OnSizeChanged(e);
         }
 
@@ -837,9 +840,8 @@ namespace ZuneFramework.Forms
                 {
                     if (Owner != null)
                     {
-                        // Disposing an item also disposes the owning panel and the attached Page
-                        // form.
-                        Owner.Dispose();
+                        // Disposing an item lets go of the owning panel, which stays, and disposes
+                        // the attached Page form.
                         Owner = null;
                     }
                     if (Page != null)

@@ -187,6 +187,8 @@ namespace ZuneFramework.Forms
             SysIcoH = LoadFromBitmap(RenderTarget2D, Properties.Resources.button_iconize_hover_white);
             SysClose = LoadFromBitmap(RenderTarget2D, Properties.Resources.button_close_white);
             SysCloseH = LoadFromBitmap(RenderTarget2D, Properties.Resources.button_close_hover_white);
+            // The size set before the render target and buttons existed is applied now.
+            OnResize(EventArgs.Empty);
 
             
             WTimer = new Timer();
@@ -451,29 +453,30 @@ namespace ZuneFramework.Forms
                 {
                     // Each channel steps 0.004 per tick toward its target; a full 0.07 to 0.86
                     // move takes about 198 ticks, roughly 10 s. New targets are picked only after
-                    // a tick in which no channel moved.
+                    // a tick in which no channel moved; a channel within one step of its target
+                    // counts as there.
                     float clr_d = 0.004f;
                     bNewCountNeed = true;
                     for (int z = 0; z < 4; z++)
                     {
                         // Color4 is a struct, so these writes go straight into the array element;
                         // copying it to a local first would lose them.
-                        if (Edges[z].Alpha > WannabeEdges[z].Alpha)
+                        if (Edges[z].Alpha > WannabeEdges[z].Alpha + clr_d)
                         {
                             Edges[z].Alpha -= clr_d;
                             bNewCountNeed = false;
                         }
-                        if (Edges[z].Red > WannabeEdges[z].Red)
+                        if (Edges[z].Red > WannabeEdges[z].Red + clr_d)
                         {
                             Edges[z].Red -= clr_d;
                             bNewCountNeed = false;
                         }
-                        if (Edges[z].Green > WannabeEdges[z].Green)
+                        if (Edges[z].Green > WannabeEdges[z].Green + clr_d)
                         {
                             Edges[z].Green -= clr_d;
                             bNewCountNeed = false;
                         }
-                        if (Edges[z].Blue > WannabeEdges[z].Blue)
+                        if (Edges[z].Blue > WannabeEdges[z].Blue + clr_d)
                         {
                             Edges[z].Blue -= clr_d;
                             bNewCountNeed = false;
@@ -481,22 +484,22 @@ namespace ZuneFramework.Forms
 
 
 
-                        if (Edges[z].Alpha < WannabeEdges[z].Alpha)
+                        if (Edges[z].Alpha < WannabeEdges[z].Alpha - clr_d)
                         {
                             Edges[z].Alpha += clr_d;
                             bNewCountNeed = false;
                         }
-                        if (Edges[z].Red < WannabeEdges[z].Red)
+                        if (Edges[z].Red < WannabeEdges[z].Red - clr_d)
                         {
                             Edges[z].Red += clr_d;
                             bNewCountNeed = false;
                         }
-                        if (Edges[z].Green < WannabeEdges[z].Green)
+                        if (Edges[z].Green < WannabeEdges[z].Green - clr_d)
                         {
                             Edges[z].Green += clr_d;
                             bNewCountNeed = false;
                         }
-                        if (Edges[z].Blue < WannabeEdges[z].Blue)
+                        if (Edges[z].Blue < WannabeEdges[z].Blue - clr_d)
                         {
                             Edges[z].Blue += clr_d;
                             bNewCountNeed = false;
@@ -1008,6 +1011,8 @@ namespace ZuneFramework.Forms
         #region Overrides
         protected override void OnResize(EventArgs e)
         {
+            // InitializeComponent's size comes before the render target and buttons exist.
+            if (SysClose == null) { base.OnResize(e); return; }
             // Buttons sit 28, 48 and 68 px from the right edge and 17 px from the top. These
             // rectangles drive both drawing and hit testing.
             rcSysClose = new RectangleF(this.Width - 28, 17, SysClose.Size.Width, SysClose.Size.Height);
@@ -1641,7 +1646,9 @@ namespace ZuneFramework.Forms
                 // Invoke blocks the loader thread until this runs on the UI thread, where the
                 // render target was created and all drawing happens. The stream is copied into the
                 // Direct2D bitmap and disposed here, so the loader must not touch it once the
-                // event returns.
+                // event returns. A tile disposed meanwhile has no viewer, but still frees the
+                // loader for the other tiles.
+                if (Parent == null) { sender.tempStream.Dispose(); ThreadRunning--; return; }
                 Parent.Invoke(new MethodInvoker(()=>
                     {
                         // Status is still Loading only on a tile's first load. A swap started from
@@ -1667,8 +1674,8 @@ namespace ZuneFramework.Forms
                         // Set after the bitmap is assigned, because the Status setter turns Loaded
                         // back into Idle while Img is null.
                         Status = StatusValues.Loaded;
-                        // ThreadRunning is only changed on the UI thread (LoadImage and both
-                        // callbacks), which is why a plain counter is enough.
+                        // ThreadRunning lets one load run at a time, and only the load in flight
+                        // lowers it, which is why a plain counter is enough.
                         ThreadRunning--;
                     }
                     ));
@@ -1676,6 +1683,7 @@ namespace ZuneFramework.Forms
 
             void dxb_LoadFailed(DXBitmapPatcherLoader sender)
             {
+                if (Parent == null) { ThreadRunning--; return; }
                 try
                 {
                     // Only a first load is marked Error, and Error tiles are never drawn or

@@ -44,7 +44,7 @@ namespace ZuneFramework.Forms {
 		public int MinValue {
 			get { return minValue; }
 			set {
-				if (minValue < maxValue) {					
+				if (value < maxValue) {					
 					minValue = value;
 					if (currentValue < minValue) currentValue = minValue;
 					this.pspc = (Range - pageSize > 0) ? (float)pageSize / Range : 0.0f; 
@@ -59,7 +59,7 @@ namespace ZuneFramework.Forms {
 		/// This is the largest value at which a whole page still fits. For example, 0 to 100 with
 		/// PageSize 20 gives 81.
 		/// </summary>
-		private int DisplayRange { get{return this.maxValue - this.minValue - this.pageSize + 1;}}
+		private int DisplayRange { get{return this.maxValue - this.pageSize + 1;}}
 		
 		private int currentValue;
 		
@@ -202,7 +202,7 @@ namespace ZuneFramework.Forms {
 		private Rectangle GetBarRect() {
 			if (this.Orientation == BarOrientation.Horizontal) {
 				float range = this.Range;
-				float value = this.currentValue;
+				float value = this.currentValue - this.minValue;
 				// Pixels per value unit. Position and thumb size use the same ratio, and the thumb
 				// is at least 5 px. For example, Height 100, Range 50 and PageSize 10 give a 20 px
 				// thumb at 2 px per unit.
@@ -214,7 +214,7 @@ namespace ZuneFramework.Forms {
 				return new Rectangle((int)pos, 0, (int)size, this.Height);
 			} else {
 				float range = this.Range;
-				float value = (float)this.currentValue;
+				float value = (float)(this.currentValue - this.minValue);
 				float ratiow = (range > 0) ? this.Height/(float)range : 0.0f;
 				float ratioh = (range > 0) ? this.Height/(float)range : 0.0f;
 				float pos = (float) ratiow * (float) value;
@@ -303,11 +303,11 @@ namespace ZuneFramework.Forms {
 			if (this.draggingBar) {
 				if (this.Orientation == BarOrientation.Horizontal) {
 					// The pointer position minus the grab offset is converted back to a value,
-					// scaled over the track length without the thumb.
-					float value = (float)(e.X - this.offsetClick) * (float)Range / (float)(Width - pspc * Width);							
+					// at the scale the thumb is drawn with.
+					float value = (float)(e.X - this.offsetClick) * (float)Range / (float)Width + minValue;							
 					Value = (int)value;
 				} else {
-					float value = (float)(e.Y - this.offsetClick) * this.Range / (Height - pspc * this.Height);
+					float value = (float)(e.Y - this.offsetClick) * this.Range / (float)Height + minValue;
 					this.Value = (int)value;
 				}
 			}

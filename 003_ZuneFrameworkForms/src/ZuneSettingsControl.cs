@@ -178,6 +178,28 @@ namespace ZuneFramework.Forms
                 item.OnCaptionChange += new ZuneSettingPage.CaptionChange(item_OnCaptionChange);
             }
 
+            /// <summary>
+            /// A page taken out leaves the panel and the list box as well, and a replacement takes
+            /// its place in both.
+            /// </summary>
+            protected override void RemoveItem(int index)
+            {
+                Owner.WorkingArea.Controls.Remove(this[index]);
+                Owner.zuneSettingListBox1.Items.Remove(this[index]);
+                base.RemoveItem(index);
+            }
+
+            protected override void SetItem(int index, ZuneSettingPage item)
+            {
+                Owner.WorkingArea.Controls.Remove(this[index]);
+                Owner.zuneSettingListBox1.Items[Owner.zuneSettingListBox1.Items.IndexOf(this[index])] = item;
+                base.SetItem(index, item);
+                Owner.WorkingArea.Controls.Add(item);
+                item.Dock = DockStyle.Fill;
+                item.OnCaptionChange += new ZuneSettingPage.CaptionChange(item_OnCaptionChange);
+                Owner.SelectedPageIndex = Owner.SelectedPageIndex;
+            }
+
             void item_OnCaptionChange(object sender, string text)
             {
                 Owner.PageCaptionChange(sender as ZuneSettingPage);

@@ -126,6 +126,7 @@ namespace ZuneFramework.Forms
 
             protected override void SetItem(int index, ZuneToolBarItem item)
             {
+                item.Owner = Owner;
                 base.SetItem(index, item);
                 if (Owner != null)
                 {

@@ -1235,6 +1235,9 @@ namespace ZuneFramework
                                             tempStream.WriteRange(tmpBytes, 0, bitmap.Height * stride);
                                         }
                                         bitmap.UnlockBits(bitmapData); 
+                                        // The pixels are in the stream now, so the decoded picture
+                                        // and its file are let go.
+                                        bitmap.Dispose();
                                         tempStream.Position = 0;
                                         ImageLoadEventArg arg = new ImageLoadEventArg();
                                         arg.stride = stride;
