@@ -241,6 +241,10 @@ namespace Tests
                 Assert.True(second.Visible);
                 Assert.False(first.Visible);
                 Assert.Equal(new[] { "-uno", "+due" }, events);
+                tabs.Paint += (s, e) => events.Add("paint");
+                using (var shot = new Bitmap(tabs.Width, tabs.Height))
+                    tabs.DrawToBitmap(shot, new Rectangle(Point.Empty, tabs.Size));
+                Assert.Contains("paint", events);
             }
         }
 
@@ -378,6 +382,16 @@ namespace Tests
                 Xdotool("key Down");
                 Xdotool("key Home");
                 Assert.Equal(new[] { "due", "1", "tre", "2", "uno", "0" }, events);
+                // Taller rows bring the bar; Clear takes it and the selection away, and the next
+                // first item slides in again.
+                var bar = list.Controls.OfType<ZuneScrollBar>().Single();
+                list.ItemHeight = 80;
+                Assert.True(bar.Visible);
+                list.Items.Clear();
+                Assert.Equal(new[] { false.ToString(), "-1" }, new[] { bar.Visible.ToString(), list.SelectedItemIndex.ToString() });
+                list.Offset = 0;
+                list.Items.Add(new ZuneArrowsListBox.Item("quattro"));
+                Assert.Equal(list.MaxOffset, list.Offset);
             }
         }
 
@@ -437,6 +451,9 @@ namespace Tests
                 Func<int, bool> redInRow = top => { using (var b = new Bitmap(400, 200)) { list.DrawToBitmap(b, new Rectangle(0, 0, 400, 200)); return Enumerable.Range(5, 95).Any(x => Enumerable.Range(top, 21).Any(y => { Color c = b.GetPixel(x, y); return c.R > 180 && c.G < 90 && c.B < 90; })); } };
                 Assert.False(redInRow(21));
                 Assert.True(redInRow(42));
+                list.OwnerDrawItemCell += (s, arg) => arg.Handled = arg.Index == 1;
+                list.Invalidate();
+                Assert.False(redInRow(42));
                 Click(list, 50, 50);
                 Point cell = list.PointToScreen(new Point(150, 30));
                 Xdotool(string.Format("mousemove {0} {1} click --repeat 2 --delay 80 1", cell.X, cell.Y));

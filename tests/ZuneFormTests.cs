@@ -26,10 +26,13 @@ namespace Tests
             {
                 bool closed = false;
                 form.FormClosed += (s, e) => closed = true;
+                bool painted = false;
+                form.Paint += (s, e) => painted = true;
                 form.Show();
                 Application.DoEvents();
                 using (var shot = new Bitmap(form.Width, form.Height))
                     form.DrawToBitmap(shot, new Rectangle(Point.Empty, form.Size));
+                Assert.True(painted);
                 // The back button (id 4) keeps the state set before load.
                 object back = ((IEnumerable)typeof(ZuneForm).GetField("FakeButtons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Cast<object>().Single(b => (int)b.GetType().GetField("Id").GetValue(b) == 4);
                 Assert.False((bool)back.GetType().GetProperty("Enabled").GetValue(back));

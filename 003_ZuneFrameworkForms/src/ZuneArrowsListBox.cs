@@ -80,6 +80,13 @@ namespace ZuneFramework.Forms
                 base.RemoveItem(index);
                 Owner.Recalculate();
             }
+
+            protected override void ClearItems()
+            {
+                base.ClearItems();
+                Owner.SelectedItemIndex = -1;
+                Owner.Recalculate();
+            }
         }
 
         public delegate void SelectedItemIndexChangedEvent(object sender, int index);
@@ -145,7 +152,7 @@ namespace ZuneFramework.Forms
             get { return itemHeight; }
             // Zero or negative heights are ignored because Recalculate and ItemFromPoint divide by
             // ItemHeight.
-            set { if (value > 0 && itemHeight != value) { itemHeight = value; Invalidate(); } }
+            set { if (value > 0 && itemHeight != value) { itemHeight = value; Recalculate(); } }
         }
         [Category("Data"), Description("Control pages")]
         public ItemsCollection Items
@@ -261,7 +268,8 @@ namespace ZuneFramework.Forms
 			vScrollBar.MaxValue = Items.Count;
 			vScrollBar.PageSize = Height / ItemHeight;
 
-			vScrollBar.Enabled = vScrollBar.Visible = vScrollBar.MaxValue > vScrollBar.PageSize;
+			// The count, not MaxValue, which the bar keeps above its minimum when the list empties.
+			vScrollBar.Enabled = vScrollBar.Visible = Items.Count > vScrollBar.PageSize;
 
 			Invalidate();
 		}
@@ -352,7 +360,7 @@ namespace ZuneFramework.Forms
 
         public void RestartAnimation()
         {
-            if (Items.Count == 0)
+            if (Items.Count == 1)
                 Offset = MaxOffset;               
 
             if (!offsettimer.Enabled)

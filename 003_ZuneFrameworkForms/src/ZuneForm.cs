@@ -1097,6 +1097,7 @@ namespace ZuneFramework.Forms
 
         protected override void OnPaint(PaintEventArgs e)
         {
+            base.OnPaint(e);
             foreach (FakeButton fakebtn in FakeButtons)
                 fakebtn.Paint(e.Graphics);
         }

@@ -214,7 +214,7 @@ namespace ZuneFramework.Forms
         /// </summary>
         public void RestartAnimation()
         {
-            if (this.Items.Count == 0)
+            if (this.Items.Count == 1)
                 Offset = MaxOffset;
             if (!this.offsettimer.Enabled)
                 this.offsettimer.Start();

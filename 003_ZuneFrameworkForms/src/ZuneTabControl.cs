@@ -241,6 +241,7 @@ namespace ZuneFramework.Forms
         /// </summary>
         protected override void OnPaint(PaintEventArgs e)
         {
+            base.OnPaint(e);
             if (this.DesignMode)
             {
                 using (System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.LightGray))

@@ -289,7 +289,7 @@ namespace ZuneFramework.Forms
                     }
                     arg3.Column = null;
                 }
-                else if (cellsOk || (i == MainColumnIndex))
+                else if (doRegularDraw && (cellsOk || (i == MainColumnIndex)))
                 {
                     if (arg.Row != null)
                     {

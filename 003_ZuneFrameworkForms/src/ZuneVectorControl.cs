@@ -445,14 +445,17 @@ namespace ZuneFramework.Forms
                     }
                 }
                 RenderTarget2D.EndDraw();
+                foreach (var brush in new[] { clrBlack, clrLight, clr, cl2, cl3, fill }) brush.Dispose();
                 var d2 = DateTime.Now;
                 // Running mean of frame time: (ct*avg + t)/(ct+1). Example: avg 10 over 3 frames
                 // and a new frame of 14 ms gives 11.
                 avg = (ct * avg + (d2 - d).TotalMilliseconds) / (ct + 1);
                 ct++;
             }
-            catch (Exception ee)
+            catch (Exception)
             {
+                // A failed frame still ends its drawing, so that the next one can begin.
+                try { RenderTarget2D.EndDraw(); } catch (Exception) { }
             }
         }
         /// <summary>
