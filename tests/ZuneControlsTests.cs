@@ -382,10 +382,9 @@ namespace Tests
                 Xdotool("key Down");
                 Xdotool("key Home");
                 Assert.Equal(new[] { "due", "1", "tre", "2", "uno", "0" }, events);
-                // Taller rows bring the bar; Clear takes it and the selection away, and the next
-                // first item slides in again.
+                // Clear takes the bar and the selection away, and the next first item slides in again.
                 var bar = list.Controls.OfType<ZuneScrollBar>().Single();
-                list.ItemHeight = 80;
+                for (int i = 0; i < 12; i++) list.Items.Add(new ZuneArrowsListBox.Item("altro"));
                 Assert.True(bar.Visible);
                 list.Items.Clear();
                 Assert.Equal(new[] { false.ToString(), "-1" }, new[] { bar.Visible.ToString(), list.SelectedItemIndex.ToString() });

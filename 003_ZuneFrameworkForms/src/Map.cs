@@ -92,15 +92,16 @@ namespace ZuneFramework.Forms
                 //get table if we need
                 if (fieldIndex >= 0)
                 {
+                    ZuneFramework.Forms.DbfFile df = new DbfFile();
                     try
                     {
-                        ZuneFramework.Forms.DbfFile df = new DbfFile();
                         df.Open(dbFileName, FileMode.Open);
                         newlayer.Table = df.ToDataTable();
                         df.Close();
                     }
                     catch
                     {
+                        df.Close();
                         fieldIndex = -1;
                     }
 
@@ -544,6 +545,8 @@ namespace ZuneFramework.Forms
                         s = TextRenderer.MeasureText($"{it.Value:n}", fl);
                         MaxLabelWidth = Math.Max(MaxLabelWidth, s.Width);
                     }
+                    fl.Dispose();
+                    fl2.Dispose();
                     UseColorArray = true;
                 }
             }

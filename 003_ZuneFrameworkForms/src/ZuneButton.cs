@@ -75,6 +75,7 @@ namespace ZuneFramework.Forms
             SizeF size = e.Graphics.MeasureString(Caption, this.Font);
 
             e.Graphics.DrawString(Caption, this.Font, tx, (this.ClientRectangle.Width - size.Width) / 2, (this.ClientRectangle.Height - size.Height) / 2);
+            tx.Dispose();
         }
 
         protected override void OnPaintBackground(PaintEventArgs pevent)
@@ -102,6 +103,7 @@ namespace ZuneFramework.Forms
 
             gfx.FillPath(FillBrush, gfxPath);
             gfx.DrawPath(DrawPen, gfxPath);
+            gfxPath.Dispose();
         }
 
         protected override void OnGotFocus(EventArgs e)
@@ -158,6 +160,8 @@ namespace ZuneFramework.Forms
             // The gradient rectangle is 2 pixels larger on each side so its end colours fall just
             // outside the painted area.
             r.Inflate(2, 2);
+            if (InternalBrush != null) InternalBrush.Dispose();
+            if (HoverInternalBrush != null) HoverInternalBrush.Dispose();
             InternalBrush = new LinearGradientBrush(r, Color.FromArgb(250, 250, 250), Color.FromArgb(212, 212, 212), 90, false);
             HoverInternalBrush = new LinearGradientBrush(r, Color.FromArgb(238, 238, 238), Color.FromArgb(212, 212, 212), 90, false);
 

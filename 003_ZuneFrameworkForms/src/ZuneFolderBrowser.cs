@@ -76,7 +76,9 @@ namespace ZuneFramework.Forms
                                     }
                                     else
                                         lock (ItemsAnimations)
-                                            ItemsAnimations.RemoveAt(X);
+                                            // A value set meanwhile keeps the item animating.
+                                            if (ItemsAnimations[X].Animation == 0)
+                                                ItemsAnimations.RemoveAt(X);
                                 }
 
                                 Thread.Sleep(25);
@@ -403,9 +405,9 @@ namespace ZuneFramework.Forms
 
         public void AddFolder(string folder)
         {
-            // Failures in the disk scan are swallowed by this overload. Because the root is added
-            // to Items before its subfolders are filled, a failing folder can be left in the tree
-            // partly filled and with no layout.
+            // Failures in the disk scan are swallowed by this overload. A subfolder that can't be
+            // read is listed empty, but the root added to Items before a failure elsewhere can be
+            // left in the tree partly filled and with no layout.
             try
             {
                 AddFolder(folder, false);
@@ -695,7 +697,9 @@ namespace ZuneFramework.Forms
                         {
                             FolderItem i = new FolderItem(s, Owner, this, false);
                             Items.Add(i);
-                            i.FillSubFolders();
+                            // A subfolder that can't be read is listed with no subfolders.
+                            try { i.FillSubFolders(); }
+                            catch (UnauthorizedAccessException) { }
                         }
                     }
                 }

@@ -244,6 +244,7 @@ namespace ZuneFramework.Forms
                         sf.Alignment = StringAlignment.Center;
                         sf.FormatFlags = StringFormatFlags.NoWrap;
                         pe.Graphics.DrawString("G", f, Brushes.DimGray, ClientRectangle, sf);
+                        sf.Dispose();
                     }
                 }
                 if (Id == 2)
@@ -255,6 +256,7 @@ namespace ZuneFramework.Forms
                         sf.Alignment = StringAlignment.Center;
                         sf.FormatFlags = StringFormatFlags.NoWrap;
                         pe.Graphics.DrawString("C", f, Brushes.DimGray, ClientRectangle, sf);
+                        sf.Dispose();
                     }
                 }
                 if (Id == 3)
@@ -266,6 +268,7 @@ namespace ZuneFramework.Forms
                         sf.Alignment = StringAlignment.Center;
                         sf.FormatFlags = StringFormatFlags.NoWrap;
                         pe.Graphics.DrawString("U", f, Brushes.DimGray, ClientRectangle, sf);
+                        sf.Dispose();
                     }
                 }
                 if (Id == 4)
@@ -277,6 +280,7 @@ namespace ZuneFramework.Forms
                         sf.Alignment = StringAlignment.Center;
                         sf.FormatFlags = StringFormatFlags.NoWrap;
                         pe.Graphics.DrawString("abc", f, Brushes.DimGray, ClientRectangle, sf);
+                        sf.Dispose();
                     }
                 }
             }
@@ -331,6 +335,13 @@ namespace ZuneFramework.Forms
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                checkedBrush.Dispose();
+                pressedBrush.Dispose();
+                checkedHoverBrush.Dispose();
+                checkedHoverBdrPen.Dispose();
             }
             base.Dispose(disposing);
         }

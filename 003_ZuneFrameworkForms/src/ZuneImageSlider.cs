@@ -253,7 +253,7 @@ namespace ZuneFramework.Forms
                 // The count is raised here on the calling thread (paint calls this) and lowered by
                 // the worker in FxLoadImage. A slot therefore stays taken until the worker
                 // finishes.
-                Owner.Owner.RunningThreads++;
+                Interlocked.Increment(ref Owner.Owner.RunningThreads);
                 Status = 0;
                 (new Thread(FxLoadImage) { Name = "ImageItem.FxLoadImage", Priority = ThreadPriority.BelowNormal }).Start();
             }
@@ -345,8 +345,10 @@ namespace ZuneFramework.Forms
                             if (System.IO.File.Exists(thumbFile))
                             {
                                 using (System.IO.FileStream fs = new System.IO.FileStream(thumbFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                                using (System.Drawing.Image decoded = System.Drawing.Image.FromStream(fs))
                                 {
-                                    Image = System.Drawing.Image.FromStream(fs) as Bitmap;
+                                    // A copy, since the decoded image keeps reading its stream.
+                                    Image = new Bitmap(decoded);
                                     fs.Close();
                                 }
                             }
@@ -373,7 +375,7 @@ namespace ZuneFramework.Forms
                         // and LoadImage never retries it.
                         Status = 2;
                     }
-                    Owner.Owner.RunningThreads--;
+                    Interlocked.Decrement(ref Owner.Owner.RunningThreads);
                     Owner.Owner.Invalidate();
                 }
                 catch
@@ -768,7 +770,8 @@ namespace ZuneFramework.Forms
                 {
                     for (int i = ItemsAnimations.Count - 1; i >= 0; i--)
                     {
-                        if (Items[ItemsAnimations[i]].Animation > 0)
+                        // An index past a removed last item is dropped from the list.
+                        if (ItemsAnimations[i] < Items.Count && Items[ItemsAnimations[i]].Animation > 0)
                         {
                             Items[ItemsAnimations[i]].Animation--;
                             InvalidateItem(ItemsAnimations[i]);

@@ -652,11 +652,11 @@ namespace ZuneFramework.Forms
             set
             {
                 // Zero and negative heights are rejected, which keeps the divisions by ItemHeight
-                // safe. The scroll page size is not recalculated here.
+                // safe. The scroll page size follows the new height.
                 if ((value > 0) && (itemHeight != value))
                 {
                     itemHeight = value;
-                    Invalidate();
+                    Recalculate();
                 }
             }
         }
@@ -965,6 +965,8 @@ namespace ZuneFramework.Forms
 
         protected override void Dispose(bool disposing)
         {
+            // Letting go of the source detaches the handlers that the table or view holds.
+            if (disposing) DataSource = null;
             if (disposing && (components != null))
             {
                 components.Dispose();

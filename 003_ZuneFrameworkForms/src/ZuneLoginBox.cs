@@ -144,7 +144,8 @@ namespace ZuneFramework.Forms
                                 QuadDistort.DrawBitmap(from, rect[0].Point, rect[1].Point, rect[2].Point, rect[3].Point, canvasBitmap);
                             }
 
-                            pe.Graphics.DrawImageUnscaled(canvasBitmap, Point.Empty);
+                            using (Image shown = canvasBitmap)
+                                pe.Graphics.DrawImageUnscaled(shown, Point.Empty);
                         }
                     }
                 }

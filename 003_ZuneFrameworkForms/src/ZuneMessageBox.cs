@@ -22,7 +22,7 @@ namespace ZuneFramework.Forms
         {
             var result = System.Windows.Forms.DialogResult.None;
 
-            // A new font is made per call, and the label keeps using it.
+            // A new font is made per call for the label, and let go once the dialog closes.
             var font = new System.Drawing.Font("Segoe UI Semilight", 9.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
 
             // Text wraps at 525 px with no height limit; the height is raised to at least 80 so
@@ -156,6 +156,7 @@ namespace ZuneFramework.Forms
                 }
                 result = dialog.ShowDialog(parent);
             }
+            font.Dispose();
             return result;
         }
     }

@@ -45,6 +45,7 @@ namespace ZuneFramework.Forms
         	set { 
         		if (textColor != value) {
         			textColor = value; 
+        			brTextColor.Dispose();
         			brTextColor = new SolidBrush(value); 
         		}
         	}
@@ -57,6 +58,7 @@ namespace ZuneFramework.Forms
           	set { 
           		if (hiTextColor != value) {
         			hiTextColor = value; 
+        			brHiTextColor.Dispose();
         			brHiTextColor = new SolidBrush(value); 
         		}        	
         	}
@@ -421,6 +423,8 @@ namespace ZuneFramework.Forms
 					this.offsettimer.Dispose();
 					this.offsettimer = null;
 				}
+				brTextColor.Dispose();
+				brHiTextColor.Dispose();
 				// Disposing the collection only drops its owner link; the pages stay undisposed
 				// here.
 				if (this.items != null) {

@@ -321,11 +321,9 @@ namespace ZuneFramework.Forms
                 {
                     components.Dispose();
                 }
-                // The assigned ImageList is disposed with the toolbar, so a list shared with other
-                // controls becomes unusable afterwards.
+                // The assigned ImageList belongs to whoever assigned it, so it is only let go.
                 if (images != null)
                 {
-                    images.Dispose();
                     images = null;
                 }
             }

@@ -81,14 +81,14 @@ namespace ZuneFramework.Forms
             wTimer.Tick += (sender, e) =>
             {
                 x++;
-                if (x > 10) x = 0;
+                if (x > 9) x = 0;
                 Invalidate();
             };
         }
         protected override void OnPaint(PaintEventArgs pe)
         {
             pe.Graphics.FillRectangle(backBrush, ClientRectangle);
-            // x cycles 0 to 10 on each 50 ms tick while tiles repeat every 10 px, so the stripes
+            // x cycles 0 to 9 on each 50 ms tick while tiles repeat every 10 px, so the stripes
             // slide right 1 px per tick. Starting at -9 + x keeps the left edge covered.
             for (int i = -9 + x; i < Width+9; i += 10)
             {

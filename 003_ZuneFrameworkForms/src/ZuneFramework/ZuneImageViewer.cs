@@ -745,11 +745,12 @@ namespace ZuneFramework
 					if (Images.Count > 0)
 					{
 						this.UseWaitCursor = true;
-						if (Images[0].Img != null)
-							Clipboard.SetImage(Images[0].Img);
-						else if (!string.IsNullOrEmpty(Images[0].FileName))
+						// The newest entry, added last, is the one shown.
+						if (Images[Images.Count - 1].Img != null)
+							Clipboard.SetImage(Images[Images.Count - 1].Img);
+						else if (!string.IsNullOrEmpty(Images[Images.Count - 1].FileName))
 						{
-							using (System.Drawing.Image img = System.Drawing.Image.FromFile(Images[0].FileName))
+							using (System.Drawing.Image img = System.Drawing.Image.FromFile(Images[Images.Count - 1].FileName))
 							{
 								Clipboard.SetImage(img);
 							}
