@@ -364,6 +364,11 @@ namespace Tests
                 // The view's current row (0) is selected when the source is set.
                 Assert.Equal(new[] { "click 0", "click 1", "click 2", "copy 2" }, events.Take(4));
                 Assert.Contains("double 0", events);
+                // Page Down goes to the last row that the new row height leaves in view.
+                list.ItemHeight = 150;
+                list.SelectedIndex = 0;
+                Xdotool("key Next");
+                Assert.Equal(1, list.SelectedIndex);
             }
         }
 
