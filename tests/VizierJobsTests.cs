@@ -54,8 +54,8 @@ namespace Tests
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
-        private ImagesFolderView List { get { return Field<ImagesFolderView>(main, "ifv"); } }
-        private ImagesDetailView Detail { get { return Field<ImagesDetailView>(main, "idv"); } }
+        private ImagesFolderView List { get { return Field<ImagesFolderView>(main, "folderView"); } }
+        private ImagesDetailView Detail { get { return Field<ImagesDetailView>(main, "detailView"); } }
         private ZuneImagesGroupSlider Slider { get { return Field<ZuneImagesGroupSlider>(List, "zuneImagesGroupSlider1"); } }
         private Point ScreenOf(Control c, int x, int y) { return c.PointToScreen(new Point(x, y)); }
 
@@ -302,7 +302,7 @@ namespace Tests
             var link = Field<LinkLabel>(main, "linkSettings");
             Point p = ScreenOf(link, link.Width / 2, link.Height / 2);
             Xdotool(string.Format("mousemove {0} {1} click 1", p.X, p.Y));
-            SettingsView page = Field<SettingsView>(main, "svw");
+            SettingsView page = Field<SettingsView>(main, "settingsView");
             var size = (DevExpress.XtraEditors.TextEdit)page.Controls.Find("txCache", true).Single();
             var useCache = (CheckBox)page.Controls.Find("chkUseCache", true).Single();
             var map = (DevExpress.XtraMap.MapControl)Detail.Controls.Find("mapControl1", true).Single();
@@ -329,7 +329,7 @@ namespace Tests
             Settings.Default.ExportAgent = true;
             ImagesDetailView.Agente = "Rossi";
             string zip = Path.Combine(MapTests.NewFolder(), "out.zip");
-            List.ExportAlltemsSingleZIP(zip);
+            List.ExportAllItemsSingleZIP(zip);
             WaitFor(() => { try { using (ZipFile.OpenRead(zip)) return true; } catch { return false; } });
             using (var archive = ZipFile.OpenRead(zip))
             {
@@ -349,7 +349,7 @@ namespace Tests
             File.Delete(Path.Combine(folder, "sub", "2.yuv"));
             string zip = Path.Combine(MapTests.NewFolder(), "out.zip");
             AnswerMessage();
-            List.ExportAlltemsSingleZIP(zip);
+            List.ExportAllItemsSingleZIP(zip);
             WaitFor(() => messages.Count == 1);
             using (var archive = ZipFile.OpenRead(zip))
                 Assert.Equal(new[] { "1.xml" }, archive.Entries.Select(e => e.FullName));

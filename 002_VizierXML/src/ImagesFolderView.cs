@@ -45,12 +45,6 @@ namespace Vizier_XML
                     var items = zuneImagesGroupSlider1.SelectedItems.ToArray();
                     MainFrame.MainWindow.ProgressMinValue = 0;
                     MainFrame.MainWindow.ProgressMaxValue = items.Length;
-                    List<ZuneImagesGroupSlider.ImageItem> newi = new List<ZuneImagesGroupSlider.ImageItem>();
-                    for (int i = 0; i < items.Length; i++)
-                    {
-                        var item = items[i];
-                        newi.Add(item);
-                    }
                     // When NoExportXML is set, no archive is created. zip stays null but is still
                     // passed to SaveXMLFile for every frame, and it is closed only if it was
                     // created.
@@ -59,14 +53,13 @@ namespace Vizier_XML
                         zip = new Zip();
                         zip.Create(zipFile);
                     }
-                    for (int i = 0; i < newi.Count; i++)
+                    for (int i = 0; i < items.Length; i++)
                     {
                         // The bar shows the index before each frame. With 5 frames it reads 0 to 4
                         // of 5, and it is then reset to 0.
                         MainFrame.MainWindow.ProgressBarValue = i;
-                        var item = newi[i];
+                        var item = items[i];
 
-                        string imagef = item.OriginalFileName;
                         using (YUVImage yuv = new YUVImage())
                         {
                             yuv.LoadYUV(item.OriginalFileName);
@@ -81,7 +74,7 @@ namespace Vizier_XML
                                 yuv.Plate = yuvTag.Plate;
                             }
 
-                            yuv.SaveXMLFile(zip, imagef, zipFile);
+                            yuv.SaveXMLFile(zip, item.OriginalFileName, zipFile);
                         }
                     }
                     if (zip != null)
@@ -104,7 +97,7 @@ namespace Vizier_XML
         /// This is the same as ExportSelectedItemsSingleZIP, but over every item in the list
         /// instead of the selection.
         /// </summary>
-        public void ExportAlltemsSingleZIP(string zipFile)
+        public void ExportAllItemsSingleZIP(string zipFile)
         {
             new Thread(() =>
             {
@@ -114,23 +107,16 @@ namespace Vizier_XML
                     var items = zuneImagesGroupSlider1.Items.items.ToArray();
                     MainFrame.MainWindow.ProgressMinValue = 0;
                     MainFrame.MainWindow.ProgressMaxValue = items.Length;
-                    List<ZuneImagesGroupSlider.ImageItem> newi = new List<ZuneImagesGroupSlider.ImageItem>();
-                    for (int i = 0; i < items.Length; i++)
-                    {
-                        var item = items[i];
-                        newi.Add(item);
-                    }
                     if (!Properties.Settings.Default.NoExportXML)
                     {
                         zip = new Zip();
                         zip.Create(zipFile);
                     }
-                    for (int i = 0; i < newi.Count; i++)
+                    for (int i = 0; i < items.Length; i++)
                     {
                         MainFrame.MainWindow.ProgressBarValue = i;
-                        var item = newi[i];
+                        var item = items[i];
 
-                        string imagef = item.OriginalFileName;
                         using (YUVImage yuv = new YUVImage())
                         {
                             yuv.LoadYUV(item.OriginalFileName);
@@ -142,7 +128,7 @@ namespace Vizier_XML
                                 yuv.Plate = yuvTag.Plate;
                             }
 
-                            yuv.SaveXMLFile(zip, imagef, zipFile);
+                            yuv.SaveXMLFile(zip, item.OriginalFileName, zipFile);
                         }
                     }
                     if (zip != null)
@@ -297,11 +283,11 @@ namespace Vizier_XML
                                     yuv.Plate = yuvTag.Plate;
                                 }
 
-                                var a = section.AddImage(yuv.Image, item.Filename);
+                                var image = section.AddImage(yuv.Image, item.Filename);
                                 // The image width is PageHeight minus the 5 mm top and 38 mm
                                 // bottom margins, so PageHeight minus 43 mm, and it is the same
                                 // for every frame.
-                                a.Width = (float)document.DefaultPageSetup.PageHeight - (float)document.DefaultPageSetup.TopMargin - (float)document.DefaultPageSetup.BottomMargin;
+                                image.Width = (float)document.DefaultPageSetup.PageHeight - (float)document.DefaultPageSetup.TopMargin - (float)document.DefaultPageSetup.BottomMargin;
                             }
                         }
 
@@ -375,8 +361,8 @@ namespace Vizier_XML
                                     yuv.Plate = yuvTag.Plate;
                                 }
 
-                                var a = section.AddImage(yuv.Image, item.Filename);
-                                a.Width = (float)document.DefaultPageSetup.PageHeight - (float)document.DefaultPageSetup.TopMargin - (float)document.DefaultPageSetup.BottomMargin;
+                                var image = section.AddImage(yuv.Image, item.Filename);
+                                image.Width = (float)document.DefaultPageSetup.PageHeight - (float)document.DefaultPageSetup.TopMargin - (float)document.DefaultPageSetup.BottomMargin;
                             }
                         }
 

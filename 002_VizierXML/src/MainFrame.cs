@@ -19,21 +19,21 @@ namespace Vizier_XML
         /// Each page view is created on first use and added to panelPages once. After that it is
         /// only hidden or shown, so it keeps its state between visits.
         /// </summary>
-        private ImagesFolderView ifv;
-        private ImagesDetailView idv;
-        private SettingsView svw;
+        private ImagesFolderView folderView;
+        private ImagesDetailView detailView;
+        private SettingsView settingsView;
 
         // Public Method //
         public void SelectListItem(ImageItem it)
         {
             // Does nothing until the list page has been shown at least once.
-            if (ifv != null)
-                ifv.SelectListItem(it);
+            if (folderView != null)
+                folderView.SelectListItem(it);
         }
         public void DeleteListItem(ImageItem it)
         {
-            if (ifv != null)
-                ifv.DeleteItem(it);
+            if (folderView != null)
+                folderView.DeleteItem(it);
         }
         /// <summary>
         /// The list is the root page, so the back button is disabled here.
@@ -41,16 +41,16 @@ namespace Vizier_XML
         public void ShowFilesList()
         {
             HidePages();
-            if (ifv == null)
+            if (folderView == null)
             {
-                ifv = new ImagesFolderView();
-                ifv.Dock = DockStyle.Fill;
-                panelPages.Controls.Add(ifv);
+                folderView = new ImagesFolderView();
+                folderView.Dock = DockStyle.Fill;
+                panelPages.Controls.Add(folderView);
                 // Subscribed inside the null check so the handler is attached once. Moving it out
                 // would add another handler on every call.
-                ifv.ImageItemDetail += new ImagesFolderView.ImageItemDetailEvent(ifv_ImageItemDetail);
+                folderView.ImageItemDetail += new ImagesFolderView.ImageItemDetailEvent(folderView_ImageItemDetail);
             }
-            ifv.Visible = true;
+            folderView.Visible = true;
             picBack.Enabled = false;
         }
 
@@ -58,18 +58,18 @@ namespace Vizier_XML
         /// Opens the detail page for the chosen item within the full item set. Back is enabled and
         /// leads to the list.
         /// </summary>
-        private void ifv_ImageItemDetail(object sender, ImageItem item, ImageItem[] items)
+        private void folderView_ImageItemDetail(object sender, ImageItem item, ImageItem[] items)
         {
             HidePages();
-            if (idv == null)
+            if (detailView == null)
             {
-                idv = new ImagesDetailView();
-                idv.Dock = DockStyle.Fill;
-                panelPages.Controls.Add(idv);
+                detailView = new ImagesDetailView();
+                detailView.Dock = DockStyle.Fill;
+                panelPages.Controls.Add(detailView);
             }
-            idv.Visible = true;
+            detailView.Visible = true;
             picBack.Enabled = true;
-            idv.SetImages(item, items);
+            detailView.SetImages(item, items);
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace Vizier_XML
         /// </summary>
         private void zuneMenuPanel2_OnItemClick(object sender, ZuneFramework.Forms.ZuneMenuPanel.LabelInfo item)
         {
-            if (item.Id == 1 && ifv != null && ifv.SelectedFilesCount > 0)
+            if (item.Id == 1 && folderView != null && folderView.SelectedFilesCount > 0)
             {
                 // This user setting chooses between one ZIP file and a target folder.
                 if (Properties.Settings.Default.ExportSingleZip)
@@ -121,7 +121,7 @@ namespace Vizier_XML
                     string zipFilename = AskForZipFile("{A6B46AB1-1A79-450C-B3B3-B16F653BA91F}");
                     if (!String.IsNullOrEmpty(zipFilename))
                     {
-                        ifv.ExportSelectedItemsSingleZIP(zipFilename);
+                        folderView.ExportSelectedItemsSingleZIP(zipFilename);
                     }
                 }
                 else
@@ -130,18 +130,18 @@ namespace Vizier_XML
                     String folder = AskForFolder("{F1C1C441-AC0F-4ED4-85C1-693B8EB507B6}");
                     if (folder != null)
                     {
-                        ifv.ExportSelectedItems(ImportFolder, folder);
+                        folderView.ExportSelectedItems(ImportFolder, folder);
                     }
                 }
             }
-            if (item.Id == 2 && ifv != null && ifv.FilesCount > 0)
+            if (item.Id == 2 && folderView != null && folderView.FilesCount > 0)
             {
                 if (Properties.Settings.Default.ExportSingleZip)
                 {
                     string zipFilename = AskForZipFile("{A6B46AB1-1A79-450C-B3B3-B16F653BA91F}");
                     if (!String.IsNullOrEmpty(zipFilename))
                     {
-                        ifv.ExportAlltemsSingleZIP(zipFilename);
+                        folderView.ExportAllItemsSingleZIP(zipFilename);
                     }
                 }
                 else
@@ -149,13 +149,13 @@ namespace Vizier_XML
                     String folder = AskForFolder("{F1C1C441-AC0F-4ED4-85C1-693B8EB507B6}");
                     if (folder != null)
                     {
-                        ifv.ExportAllItems(ImportFolder, folder);
+                        folderView.ExportAllItems(ImportFolder, folder);
                     }
                 }
 
 
             }
-            if (item.Id == 3 && ifv != null && ifv.SelectedFilesCount > 0)
+            if (item.Id == 3 && folderView != null && folderView.SelectedFilesCount > 0)
             {
 
                 try
@@ -174,7 +174,7 @@ namespace Vizier_XML
                                 // The export runs on its own thread, which shows its errors.
                                 try
                                 {
-                                    ifv.PDFSelectedItems(sf.FileName);
+                                    folderView.PDFSelectedItems(sf.FileName);
 
                                 }
                                 catch (Exception)
@@ -198,7 +198,7 @@ namespace Vizier_XML
                             {
                                 try
                                 {
-                                    ifv.PDFSelectedItems(cd.FileName);
+                                    folderView.PDFSelectedItems(cd.FileName);
 
                                 }
                                 catch (Exception)
@@ -217,7 +217,7 @@ namespace Vizier_XML
             }
             // Same flow as id 3, but for every loaded item and guarded by FilesCount instead of
             // SelectedFilesCount.
-            if (item.Id == 4 && ifv != null && ifv.FilesCount > 0)
+            if (item.Id == 4 && folderView != null && folderView.FilesCount > 0)
             {
 
                 try
@@ -233,7 +233,7 @@ namespace Vizier_XML
                             {
                                 try
                                 {
-                                    ifv.PDFAllItems(sf.FileName);
+                                    folderView.PDFAllItems(sf.FileName);
 
                                 }
                                 catch (Exception)
@@ -255,7 +255,7 @@ namespace Vizier_XML
                             {
                                 try
                                 {
-                                    ifv.PDFAllItems(cd.FileName);
+                                    folderView.PDFAllItems(cd.FileName);
 
                                 }
                                 catch (Exception)
@@ -417,8 +417,8 @@ namespace Vizier_XML
                     ImportFolder = folder;
                     HidePages();
                     ShowFilesList();
-                    // ifv is non-null here because ShowFilesList creates it.
-                    ifv.LoadFolders(ImportFolder);
+                    // folderView is non-null here because ShowFilesList creates it.
+                    folderView.LoadFolders(ImportFolder);
                 }
             }
         }
@@ -439,13 +439,13 @@ namespace Vizier_XML
         private void linkSettings_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             HidePages();
-            if (svw == null)
+            if (settingsView == null)
             {
-                svw = new SettingsView();
-                svw.Dock = DockStyle.Fill;
-                panelPages.Controls.Add(svw);
+                settingsView = new SettingsView();
+                settingsView.Dock = DockStyle.Fill;
+                panelPages.Controls.Add(settingsView);
             }
-            svw.Visible = true;
+            settingsView.Visible = true;
             picBack.Enabled = true;
         }
 
@@ -490,9 +490,9 @@ namespace Vizier_XML
                 {
                     components.Dispose();
                 }
-                if ((MainWindow as IDisposable) != null)
+                if (MainWindow != null)
                     MainWindow = null; 
-                if ((MainWindow as IDisposable) != null)
+                if (MainWindow != null)
                 {
                     MainWindow.Dispose();
                     MainWindow = null;
