@@ -89,9 +89,8 @@ namespace Vizier_XML
 
         void labelComment_Click(object sender, EventArgs e)
         {
-            bool b = Vizier_XML.Properties.Settings.Default.ShowJPegComment;
-            b = !b;
-            Vizier_XML.Properties.Settings.Default.ShowJPegComment = b;
+            Vizier_XML.Properties.Settings.Default.ShowJPegComment =
+                !Vizier_XML.Properties.Settings.Default.ShowJPegComment;
             Vizier_XML.Properties.Settings.Default.Save();
         }
 
@@ -118,9 +117,8 @@ namespace Vizier_XML
 
         void labelRecorded_Click(object sender, EventArgs e)
         {
-            bool b = Vizier_XML.Properties.Settings.Default.PrintRecordedSpeed;
-            b = !b;
-            Vizier_XML.Properties.Settings.Default.PrintRecordedSpeed = b;
+            Vizier_XML.Properties.Settings.Default.PrintRecordedSpeed =
+                !Vizier_XML.Properties.Settings.Default.PrintRecordedSpeed;
             Vizier_XML.Properties.Settings.Default.Save();
         }
 
@@ -144,9 +142,6 @@ namespace Vizier_XML
 
             // Built from labelPatrol's font, so labelRecorded takes that face and size, not its
             // own. The same holds for the coordinates, agent and photo labels below.
-            labelRecorded.Font = new System.Drawing.Font(labelPatrol.Font, Vizier_XML.Properties.Settings.Default.PrintRecordedSpeed ? FontStyle.Regular : FontStyle.Strikeout);
-            labelRecorded.ForeColor = Vizier_XML.Properties.Settings.Default.PrintRecordedSpeed ? SystemColors.WindowText : SystemColors.GrayText;
-
             labelRecorded.Font = new System.Drawing.Font(labelPatrol.Font, Vizier_XML.Properties.Settings.Default.PrintRecordedSpeed ? FontStyle.Regular : FontStyle.Strikeout);
             labelRecorded.ForeColor = Vizier_XML.Properties.Settings.Default.PrintRecordedSpeed ? SystemColors.WindowText : SystemColors.GrayText;
 
@@ -308,17 +303,15 @@ namespace Vizier_XML
 
         void labelPatrol_Click(object sender, EventArgs e)
         {
-            bool b = Vizier_XML.Properties.Settings.Default.PrintPatrolSpeed;
-            b = !b;
-            Vizier_XML.Properties.Settings.Default.PrintPatrolSpeed = b;
+            Vizier_XML.Properties.Settings.Default.PrintPatrolSpeed =
+                !Vizier_XML.Properties.Settings.Default.PrintPatrolSpeed;
             Vizier_XML.Properties.Settings.Default.Save();
         }
 
         void labelAllowed_Click(object sender, EventArgs e)
         {
-            bool b = Vizier_XML.Properties.Settings.Default.PrintAllowedSpeed;
-            b = !b;
-            Vizier_XML.Properties.Settings.Default.PrintAllowedSpeed = b;
+            Vizier_XML.Properties.Settings.Default.PrintAllowedSpeed =
+                !Vizier_XML.Properties.Settings.Default.PrintAllowedSpeed;
             Vizier_XML.Properties.Settings.Default.Save();
         }
 
@@ -387,19 +380,19 @@ namespace Vizier_XML
         /// </summary>
         private void trackGamma_ValueChanged(object sender, EventArgs e)
         {
-            gamma = (float)trackGamma.Value / 10f;
+            gamma = trackGamma.Value / 10f;
             imageViewer.Image = yuv.RaiseContrast(contrast, brightness, gamma);
         }
 
         private void trackContrast_ValueChanged(object sender, EventArgs e)
         {
-            contrast = (float)trackContrast.Value / 10f;
+            contrast = trackContrast.Value / 10f;
             imageViewer.Image = yuv.RaiseContrast(contrast, brightness, gamma);
         }
 
         private void trackBrightness_ValueChanged(object sender, EventArgs e)
         {
-            brightness = (float)trackBrightness.Value / 10f;
+            brightness = trackBrightness.Value / 10f;
             imageViewer.Image = yuv.RaiseContrast(contrast, brightness, gamma);
         }
 
@@ -450,7 +443,7 @@ namespace Vizier_XML
             base.OnLoad(e);
 
             mapControl1.ZoomLevel = 12;
-            imageViewer.DoubleClick += new EventHandler(imageViewer1_DoubleClick);
+            imageViewer.DoubleClick += new EventHandler(imageViewer_DoubleClick);
             mapControl1.DoubleClick += new EventHandler(mapControl1_DoubleClick);
             mapControl1.MouseClick += new MouseEventHandler(mapControl1_MouseClick);
             imageViewer.ImageNext += new ImageViewer.ImageNextEvent(imageViewer_ImageNext);
@@ -489,7 +482,7 @@ namespace Vizier_XML
             SwitchPanes();
         }
 
-        private void imageViewer1_DoubleClick(object sender, EventArgs e)
+        private void imageViewer_DoubleClick(object sender, EventArgs e)
         {
             SwitchPanes();
         }
@@ -649,7 +642,7 @@ namespace Vizier_XML
             if (v.Data == null)
             {
                 MapItemStorage s = new MapItemStorage();
-                v.Data = (IMapDataAdapter)s;
+                v.Data = s;
             }
             MapItemStorage st = v.Data as MapItemStorage;
 
@@ -681,7 +674,7 @@ namespace Vizier_XML
             g.Location = mapControl1.CenterPoint;
             g.Text = string.Format("{0}", yuv.DetectedSpeed);
             g.ToolTipPattern = string.Format("Fotogramma {0} {1} km/h", yuv.PhotoIndex, yuv.DetectedSpeed);
-            g.Information = item as ImageItem;
+            g.Information = item;
             st.Items.Add(g);
         }
 
