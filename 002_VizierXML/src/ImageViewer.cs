@@ -60,7 +60,6 @@ namespace Vizier_XML
             sPal = rBmp.Palette;
             for (int i = 0; i < 256; i++)
             {
-                Color b = Color.FromArgb(255, i, i, i);
                 sPal.Entries[i] = Color.FromArgb(255, i, i, i);
             }
             rBmp.Palette = sPal;
@@ -122,7 +121,7 @@ namespace Vizier_XML
                 for (int y = 0; y < h; y++)
                     for (int x = 0, xs = 0; x < w; x++, xs += 4)
                         //if the image has an alpha channel, then compute greyscale ccolor of a pixel depending on its alpha value
-                        pDst[y * strideDst + x] = (byte)(((float)pSrc[y * strideSrc + xs + 3] / 255f) * (pSrc[y * strideSrc + xs + 2] * 0.299f + pSrc[y * strideSrc + xs + 1] * 0.587f + pSrc[y * strideSrc + xs + 0] * 0.114f));
+                        pDst[y * strideDst + x] = (byte)((pSrc[y * strideSrc + xs + 3] / 255f) * (pSrc[y * strideSrc + xs + 2] * 0.299f + pSrc[y * strideSrc + xs + 1] * 0.587f + pSrc[y * strideSrc + xs + 0] * 0.114f));
                 //for a completely transparent pixel, the alpha value is 0 -> (0 / 255 = 0) * greyscale value = 0 -> pixel is completely black
                 //for a completely opaque pixel, the alpha value is 255 -> (255 / 255 = 1) * greyscale value = greyscale value -> pixel keeps its greyscale value
                 //for all other pixels, the alpha coefficient makes it darker or lighter depending on its alpha value - smooth drawing can keep its effect this way
@@ -163,7 +162,7 @@ namespace Vizier_XML
             if (this.Image != null && (this.Image.Width * newZoom) < this.Width && (this.Image.Height * newZoom) < this.Height)
             {
                 this.origin = new PointF(0, 0);
-                this.Zoom = Math.Min((float)this.Width / (float)1920, (float)this.Height / (float)1163);
+                this.Zoom = Math.Min(this.Width / 1920f, this.Height / 1163f);
                 this.Invalidate();
                 return;
             }
@@ -277,7 +276,7 @@ namespace Vizier_XML
         {
             this.origin = new PointF(0, 0);
             // Every resize drops the pan and zoom and fits the same 1920×1163 area.
-            this.Zoom = Math.Min((float)this.Width / (float)1920, (float)this.Height / (float)1163);
+            this.Zoom = Math.Min(this.Width / 1920f, this.Height / 1163f);
             base.OnResize(e);
         }
 

@@ -42,7 +42,7 @@ namespace Vizier_XML
 			chkViewRecordSpeed.Checked = Properties.Settings.Default.PrintRecordedSpeed;
 			// The stored MapKind is the combo index: 0 satellite, 1 hybrid, 2 maps. The item order
 			// in the combo must match it.
-			cbMapKind.SelectedIndex = (int)Properties.Settings.Default.MapKind;
+			cbMapKind.SelectedIndex = Properties.Settings.Default.MapKind;
 			btFolder.Text = Properties.Settings.Default.MapCacheFolder;
 			chkUseCache.Checked = Properties.Settings.Default.UseMapCache;
 			chkAgente.Checked = Properties.Settings.Default.ExportAgent ;
@@ -52,7 +52,7 @@ namespace Vizier_XML
 			chkNoXMLExport.Checked = Properties.Settings.Default.NoExportXML;
 			chkExportSingleZip.Checked = Properties.Settings.Default.ExportSingleZip;
 			chkShowProgressiveNr.Checked = Properties.Settings.Default.PrintProgressivePhoto;
-			FIllListLicBox ();
+			FillListLicBox ();
 			// Removing before adding keeps exactly one subscription, because LoadSettings runs
 			// again on every external settings change.
 			Properties.Settings.Default.PropertyChanged -= Default_PropertyChanged;
@@ -98,12 +98,12 @@ namespace Vizier_XML
 			base.OnLoad (e);
 		}
 
-		void FIllListLicBox ()
+		void FillListLicBox ()
 		{
-			List<string> Tlist = Program.ValidYuv ();
+			List<string> devices = Program.ValidYuv ();
 			// Clearing first keeps repeated loads from duplicating entries.
 			listBox1.Items.Clear ();
-			foreach (string el in Tlist) {
+			foreach (string el in devices) {
 				listBox1.Items.Add (el);
 				
 			}
