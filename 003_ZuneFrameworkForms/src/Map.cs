@@ -657,7 +657,7 @@ namespace ZuneFramework.Forms
             /// testPoint to its left toggles the result. The open ends of polylines are treated as
             /// closed. An empty array gives false.
             /// </summary>
-            public static bool IsPointInPolygon4(PointF[] polygon, PointF testPoint)
+            public static bool IsPointInPolygon(PointF[] polygon, PointF testPoint)
             {
                 bool result = false;
                 int j = polygon.Count() - 1;
@@ -776,7 +776,7 @@ namespace ZuneFramework.Forms
                     {
                         if (Bounds.Contains(p))
                         {
-                            return ShapefileLayer.IsPointInPolygon4(Points, p);
+                            return ShapefileLayer.IsPointInPolygon(Points, p);
                         }
                         return false;
                     }

@@ -82,7 +82,7 @@ namespace ZuneFramework.Forms {
             public string LeftField;
             public string RightField;
             public bool GroupUnderline;
-            public bool LinkUnerline;
+            public bool LinkUnderline;
             public string IndexField;
             public ZuneGroupListControl Owner;//Owner of this group
             public delegate void CustomTextEvent(object sender, CustomTextEventArg arg);

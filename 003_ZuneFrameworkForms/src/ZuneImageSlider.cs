@@ -1465,10 +1465,10 @@ FontStyle.Regular, GraphicsUnit.Point, ((byte)(0))))
             {
                 if (bars == ScrollBarsValues.Horizontal)
                 {
-                    return ((int)(Math.Floor((float)ScrollValue / (float)ItemsPadWidth))) * RowsInPage;
+                    return ((int)(Math.Floor((float)ScrollValue / ItemsPadWidth))) * RowsInPage;
                 }
 
-                return ((int)(Math.Floor((float)ScrollValue / (float)ItemsPadHeight))) * ColumnsInPage;
+                return ((int)(Math.Floor((float)ScrollValue / ItemsPadHeight))) * ColumnsInPage;
             }
         }
 
@@ -2212,7 +2212,7 @@ FontStyle.Regular, GraphicsUnit.Point, ((byte)(0))))
                                                             // Hover overlays grow in over the animation.
                                                             // Animation 4 gives alpha 0.2, 1 gives 0.8, and at 0
                                                             // the overlay is drawn fully.
-                                                            m.Matrix33 = 1 - ((float)Items[x].Animation / (float)5);
+                                                            m.Matrix33 = 1 - (Items[x].Animation / 5f);
 
                                                             using (System.Drawing.Imaging.ImageAttributes ia = new System.Drawing.Imaging.ImageAttributes())
                                                             {
@@ -2231,7 +2231,7 @@ FontStyle.Regular, GraphicsUnit.Point, ((byte)(0))))
                                                         if (Items[x].Animation > 0)
                                                         {
                                                             System.Drawing.Imaging.ColorMatrix m = new System.Drawing.Imaging.ColorMatrix();
-                                                            m.Matrix33 = 1 - ((float)Items[x].Animation / (float)5);
+                                                            m.Matrix33 = 1 - (Items[x].Animation / 5f);
 
                                                             using (System.Drawing.Imaging.ImageAttributes ia = new System.Drawing.Imaging.ImageAttributes())
                                                             {
@@ -2253,7 +2253,7 @@ FontStyle.Regular, GraphicsUnit.Point, ((byte)(0))))
                                                         // After the pointer leaves, the shadow fades out,
                                                         // from alpha 0.8 at Animation 4 down to 0.2, and is
                                                         // not drawn once Animation reaches 0.
-                                                        m.Matrix33 = (float)Items[x].Animation / (float)5;
+                                                        m.Matrix33 = Items[x].Animation / 5f;
 
                                                         using (System.Drawing.Imaging.ImageAttributes ia = new System.Drawing.Imaging.ImageAttributes())
                                                         {
@@ -2413,7 +2413,7 @@ FontStyle.Regular, GraphicsUnit.Point, ((byte)(0))))
                                                         if (Items[x].Animation > 0)
                                                         {
                                                             System.Drawing.Imaging.ColorMatrix m = new System.Drawing.Imaging.ColorMatrix();
-                                                            m.Matrix33 = 1 - ((float)Items[x].Animation / (float)5);
+                                                            m.Matrix33 = 1 - (Items[x].Animation / 5f);
 
                                                             using (System.Drawing.Imaging.ImageAttributes ia = new System.Drawing.Imaging.ImageAttributes())
                                                             {
@@ -2432,7 +2432,7 @@ FontStyle.Regular, GraphicsUnit.Point, ((byte)(0))))
                                                         if (Items[x].Animation > 0)
                                                         {
                                                             System.Drawing.Imaging.ColorMatrix m = new System.Drawing.Imaging.ColorMatrix();
-                                                            m.Matrix33 = 1 - ((float)Items[x].Animation / (float)5);
+                                                            m.Matrix33 = 1 - (Items[x].Animation / 5f);
 
                                                             using (System.Drawing.Imaging.ImageAttributes ia = new System.Drawing.Imaging.ImageAttributes())
                                                             {
@@ -2456,7 +2456,7 @@ FontStyle.Regular, GraphicsUnit.Point, ((byte)(0))))
                                                     if (Items[x].Animation > 0)
                                                     {
                                                         System.Drawing.Imaging.ColorMatrix m = new System.Drawing.Imaging.ColorMatrix();
-                                                        m.Matrix33 = (float)Items[x].Animation / (float)5;
+                                                        m.Matrix33 = Items[x].Animation / 5f;
 
                                                         using (System.Drawing.Imaging.ImageAttributes ia = new System.Drawing.Imaging.ImageAttributes())
                                                         {

@@ -89,7 +89,7 @@ namespace ZuneFramework
 			RectangleF rcSysClose;
 			RectangleF rcSysMin;
 			RectangleF rcSysMax;
-			RectangleF rcBigArrow = new RectangleF((float)16, (float)-13, (float)64, (float)64);
+			RectangleF rcBigArrow = new RectangleF(16, -13, 64, 64);
 			bool ShowFullScreen = true;
 			int ControlsTimers = 0;
 			float ControlsTransparency = 1;
@@ -97,8 +97,8 @@ namespace ZuneFramework
             List<InternalImage> Images = new List<InternalImage>();
             int iPlaying = -1;
 			public bool bFullScreen;
-			private FormBorderStyle pbbs;
-			private FormWindowState pwss;
+			private FormBorderStyle previousBorderStyle;
+			private FormWindowState previousWindowState;
 			private System.Windows.Forms.Timer WTimer;
 			private const int RESIZE_VAL = 8;
 			private System.ComponentModel.IContainer components;
@@ -828,8 +828,8 @@ namespace ZuneFramework
 						{
 							// The border style and window state are saved here and restored
 							// when leaving full screen.
-							pbbs = ParentForm.FormBorderStyle;
-							pwss = ParentForm.WindowState;
+							previousBorderStyle = ParentForm.FormBorderStyle;
+							previousWindowState = ParentForm.WindowState;
 							ParentForm.WindowState = FormWindowState.Maximized;
 							// A borderless helper form covering the primary screen is made the
 							// owner of the parent. Closing it by any route leaves full screen
@@ -853,8 +853,8 @@ namespace ZuneFramework
 							Form owner = ParentForm.Owner;
 							ParentForm.Owner = null;
 							owner.Close();
-							ParentForm.FormBorderStyle = pbbs;
-							ParentForm.WindowState = pwss;
+							ParentForm.FormBorderStyle = previousBorderStyle;
+							ParentForm.WindowState = previousWindowState;
 							this.Focus();
 						}
 					}
@@ -914,7 +914,7 @@ namespace ZuneFramework
 					// The top 80 pixels act as the parent's caption for dragging. The exceptions
 					// are the big arrow and the three system buttons, which must still get clicks
 					// here.
-					if ((pt.Y < 80) && !rcBigArrow.Contains((float)pt.X, (float)pt.Y) && !rcSysClose.Contains((float)pt.X, (float)pt.Y) && !rcSysMax.Contains((float)pt.X, (float)pt.Y) && !rcSysMin.Contains((float)pt.X, (float)pt.Y))
+					if ((pt.Y < 80) && !rcBigArrow.Contains(pt.X, pt.Y) && !rcSysClose.Contains(pt.X, pt.Y) && !rcSysMax.Contains(pt.X, pt.Y) && !rcSysMin.Contains(pt.X, pt.Y))
 					{
 						m.Result = (IntPtr)(-1);
 						return;

@@ -368,7 +368,7 @@ namespace ZuneFramework.Forms
 
                 // The edges can have different sample counts. With 100 top samples and 80 bottom
                 // samples, aFit is 0.8, so top sample 50 pairs with bottom sample 40.
-                float aFit = (float)aSmall.Length / (float)aBig.Length;
+                float aFit = (float)aSmall.Length / aBig.Length;
 
                 Rectangle oBox = _ComputeBox(topLeft, topRight, bottomLeft, bottomRight);
                 int aBX = oBox.X;
@@ -377,9 +377,8 @@ namespace ZuneFramework.Forms
                 // The +1 is needed because _ComputeBox returns right minus left, while a painted
                 // pixel can sit on the right or bottom edge itself.
                 bool[,] oMask = new bool[oBox.Width + 1, oBox.Height + 1];
-                int aBig1 = aBig.Length;
 
-                for (int a = 0; a < aBig1; a++)
+                for (int a = 0; a < aBig.Length; a++)
                 {
                     FastPointF aTo = aBig[a].To;
                     FastPointF aFrom = aBig[a].From;

@@ -84,8 +84,8 @@ namespace ZuneFramework.Forms
         /// 1 while the buttons are shown, 0 while they are hidden or fading out.
         /// </summary>
         private int ControlsStatus = 1;
-        private System.Windows.Forms.FormBorderStyle pbbs;
-        private FormWindowState pwss;
+        private System.Windows.Forms.FormBorderStyle previousBorderStyle;
+        private FormWindowState previousWindowState;
         private Timer WTimer;
 
         public List<string> AvailableImages;
@@ -1162,8 +1162,8 @@ namespace ZuneFramework.Forms
                 bFullScreen = value;
                 if (bFullScreen)
                 {
-                    pbbs = ParentForm.FormBorderStyle;
-                    pwss = ParentForm.WindowState;
+                    previousBorderStyle = ParentForm.FormBorderStyle;
+                    previousWindowState = ParentForm.WindowState;
                     ParentForm.WindowState = FormWindowState.Maximized;
 
                     // A borderless window covering the primary screen becomes the parent's owner.
@@ -1196,8 +1196,8 @@ namespace ZuneFramework.Forms
                 ParentForm.Owner = null;
                 f.Close();
                 // Restores the saved border style and window state.
-                ParentForm.FormBorderStyle = pbbs;
-                ParentForm.WindowState = pwss;
+                ParentForm.FormBorderStyle = previousBorderStyle;
+                ParentForm.WindowState = previousWindowState;
                 Select();
             }
         }
@@ -1418,7 +1418,7 @@ namespace ZuneFramework.Forms
                                     // (208 - 277) / 2 = -34.
                                     int left = ((int) this.Bounds.Width - ns.Width)/2;
                                     int top = ((int) this.Bounds.Height - ns.Height)/2;
-                                    using (var graphics = System.Drawing.Graphics.FromImage((System.Drawing.Image)(destImage)))
+                                    using (var graphics = System.Drawing.Graphics.FromImage(destImage))
                                     {
                                         graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 

@@ -33,7 +33,7 @@ namespace ZuneFramework.Forms {
 				if (value > minValue) {
 					maxValue = value;
 					if (currentValue > maxValue) currentValue = maxValue;
-					cvpc = (this.Range > 0) ? (float)currentValue / (float)this.Range : 0.0f;
+					valueFraction = (this.Range > 0) ? (float)currentValue / this.Range : 0.0f;
 					this.Invalidate();
 				}
 			}
@@ -47,8 +47,8 @@ namespace ZuneFramework.Forms {
 				if (value < maxValue) {					
 					minValue = value;
 					if (currentValue < minValue) currentValue = minValue;
-					this.pspc = (Range - pageSize > 0) ? (float)pageSize / Range : 0.0f; 
-					this.cvpc = (this.Range > 0) ? (float)currentValue / Range : 0.0f;
+					this.pageFraction = (Range - pageSize > 0) ? (float)pageSize / Range : 0.0f; 
+					this.valueFraction = (this.Range > 0) ? (float)currentValue / Range : 0.0f;
 					this.Invalidate();
 				}
 			}
@@ -74,8 +74,8 @@ namespace ZuneFramework.Forms {
 				if (val != currentValue)
 				{
 					currentValue = val;
-					this.cvpc = (Range > 0) ? (float)currentValue / (float)Range : 0.0f;
-					this.pspc = (Range > 0) ? (float)pageSize / (float)Range : 0.0f;
+					this.valueFraction = (Range > 0) ? (float)currentValue / Range : 0.0f;
+					this.pageFraction = (Range > 0) ? (float)pageSize / Range : 0.0f;
 					if (OnScroll != null) OnScroll(this, this.currentValue);
 					this.Vanishing = true;
 					this.Invalidate();
@@ -84,7 +84,7 @@ namespace ZuneFramework.Forms {
 		}
 
 		private int pageSize = 20;
-		private float pspc = 0.2f;
+		private float pageFraction = 0.2f;
 		
 		public int PageSize
 		{
@@ -93,13 +93,13 @@ namespace ZuneFramework.Forms {
 				if (pageSize != value)
 				{
 					this.pageSize = value;
-					this.pspc = (this.Range> 0) ? (float)this.pageSize / (float)this.Range : 0.0f;
+					this.pageFraction = (this.Range> 0) ? (float)this.pageSize / this.Range : 0.0f;
 					this.Invalidate();
 				}
 			}
 		}
 		
-		private float cvpc;
+		private float valueFraction;
 		
 		private System.Windows.Forms.Timer vanishTimer = new System.Windows.Forms.Timer();
 		private int vanishingTicker = 0;
@@ -206,19 +206,19 @@ namespace ZuneFramework.Forms {
 				// Pixels per value unit. Position and thumb size use the same ratio, and the thumb
 				// is at least 5 px. For example, Height 100, Range 50 and PageSize 10 give a 20 px
 				// thumb at 2 px per unit.
-				float ratiow = (range > 0) ? this.Width/(float)range : 0.0f;
-				float ratioh = (range > 0) ? this.Width/(float)range : 0.0f;
-				float pos = (float) ratiow * (float) value;
-				float size = (float) ratioh * (float) this.pageSize;
-				if (size < (float)5) size = (float)5;
+				float ratiow = (range > 0) ? this.Width/range : 0.0f;
+				float ratioh = (range > 0) ? this.Width/range : 0.0f;
+				float pos = ratiow * value;
+				float size = ratioh * this.pageSize;
+				if (size < 5f) size = 5f;
 				return new Rectangle((int)pos, 0, (int)size, this.Height);
 			} else {
 				float range = this.Range;
-				float value = (float)(this.currentValue - this.minValue);
-				float ratiow = (range > 0) ? this.Height/(float)range : 0.0f;
-				float ratioh = (range > 0) ? this.Height/(float)range : 0.0f;
-				float pos = (float) ratiow * (float) value;
-				float size = (float) ratioh * (float) this.pageSize;
+				float value = this.currentValue - this.minValue;
+				float ratiow = (range > 0) ? this.Height/range : 0.0f;
+				float ratioh = (range > 0) ? this.Height/range : 0.0f;
+				float pos = ratiow * value;
+				float size = ratioh * this.pageSize;
 				if (size < 5f) size = 5f;
 				return new Rectangle(0, (int)pos, this.Width, (int)size);
 			}
@@ -304,10 +304,10 @@ namespace ZuneFramework.Forms {
 				if (this.Orientation == BarOrientation.Horizontal) {
 					// The pointer position minus the grab offset is converted back to a value,
 					// at the scale the thumb is drawn with.
-					float value = (float)(e.X - this.offsetClick) * (float)Range / (float)Width + minValue;							
+					float value = (float)(e.X - this.offsetClick) * Range / Width + minValue;							
 					Value = (int)value;
 				} else {
-					float value = (float)(e.Y - this.offsetClick) * this.Range / (float)Height + minValue;
+					float value = (float)(e.Y - this.offsetClick) * this.Range / Height + minValue;
 					this.Value = (int)value;
 				}
 			}

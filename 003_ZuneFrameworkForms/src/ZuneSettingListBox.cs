@@ -239,7 +239,7 @@ namespace ZuneFramework.Forms
 					// Alpha steps 0, 25, ... 250, then is clamped to 255.
 					page.Transparency += 25;
 					if (page.Transparency > 254) 
-						page.Transparency = (int)255;
+						page.Transparency = 255;
 					anymore = true;
 				}
 				// Every row is repainted on each tick until the timer stops.

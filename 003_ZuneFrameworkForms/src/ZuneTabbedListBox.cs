@@ -269,25 +269,25 @@ namespace ZuneFramework.Forms
                 // it handles, including empty cells.
                 if ((CustomCellText != null) & doRegularDraw)
                 {
-                    CustomValueArg arg3 = new CustomValueArg();
-                    arg3.Column = Columns[i];
-                    arg3.Index = index;
-                    arg3.Foreground = GetItemForeColor();
-                    CustomCellText(this, arg3);
-                    if (arg3.HasArrow)
+                    CustomValueArg textArg = new CustomValueArg();
+                    textArg.Column = Columns[i];
+                    textArg.Index = index;
+                    textArg.Foreground = GetItemForeColor();
+                    CustomCellText(this, textArg);
+                    if (textArg.HasArrow)
                     {
                         g.DrawLine(arrowPen, strRect.Left + 5, strRect.Y + strRect.Height / 2, strRect.Left + 9, strRect.Y + strRect.Height / 2);
                         strRect = new Rectangle(strRect.Left + 10, strRect.Top, strRect.Width - 10, strRect.Height);
                     }
-                    if (!string.IsNullOrEmpty(arg3.Text))
+                    if (!string.IsNullOrEmpty(textArg.Text))
                     {
-                        g.DrawFadedString(arg3.Text, ListBoxFont, strRect, arg3.Foreground, GetItemBackColor(selected, hover));
-                        SizeF strLength = g.MeasureString(arg3.Text, ListBoxFont);
+                        g.DrawFadedString(textArg.Text, ListBoxFont, strRect, textArg.Foreground, GetItemBackColor(selected, hover));
+                        SizeF strLength = g.MeasureString(textArg.Text, ListBoxFont);
                         // Every drawn text is measured so that double-click auto-fit knows the
                         // widest content.
-                        arg3.Column.maxDrawnSize = Math.Max((int)strLength.Width, arg3.Column.maxDrawnSize);
+                        textArg.Column.maxDrawnSize = Math.Max((int)strLength.Width, textArg.Column.maxDrawnSize);
                     }
-                    arg3.Column = null;
+                    textArg.Column = null;
                 }
                 else if (doRegularDraw && (cellsOk || (i == MainColumnIndex)))
                 {
@@ -737,7 +737,7 @@ namespace ZuneFramework.Forms
                         float w = (c.PercentualWidth * barWidth);
                         if (w < (c.MinWidth))
                         {
-                            w = (float)(c.MinWidth);
+                            w = c.MinWidth;
                             barWidth -= (int)w;
                         }
                         c.CurrentRealWidth = (int)w;
