@@ -60,8 +60,7 @@ namespace ZuneFramework.Forms
 
             e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
 
-            //Get the Brush
-            Brush b = pressed ? (hover ? HoverInternalBrush : InternalBrush) : (hover ? HoverInternalBrush : InternalBrush);
+            Brush b = hover ? HoverInternalBrush : InternalBrush;
 
             // The focus colour is dropped while the button is pressed.
             Pen p =  this.Focused ? (pressed ? Border : FocusBorder) : Border;

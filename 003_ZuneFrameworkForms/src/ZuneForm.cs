@@ -257,13 +257,13 @@ namespace ZuneFramework.Forms
                         // otherwise they sit at 8 px.
                         int offTop = MarkerKind == ZuneForm.MarkerKinds.TopBar ? 15 : 8;
 
-                        FakeButton BtnY = new FakeButton(this);
-                        BtnY.Size = new Size(11, 11);
-                        BtnY.Location = new Point(Width - 28, offTop);
-                        BtnY.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
-                        BtnY.DefaultImage = Resources.button_close; BtnY.HoverImage = Resources.button_close_hover;
-                        BtnY.Id = 1;
-                        FakeButtons.Add(BtnY);
+                        FakeButton BtnClose = new FakeButton(this);
+                        BtnClose.Size = new Size(11, 11);
+                        BtnClose.Location = new Point(Width - 28, offTop);
+                        BtnClose.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
+                        BtnClose.DefaultImage = Resources.button_close; BtnClose.HoverImage = Resources.button_close_hover;
+                        BtnClose.Id = 1;
+                        FakeButtons.Add(BtnClose);
                     }
                     Invalidate();
                 }
@@ -372,7 +372,7 @@ namespace ZuneFramework.Forms
                         CaptionFont = new Font(fontName, 30, FontStyle.Regular);
                         // With the top bar the large caption moves 7 px lower (-13 instead of -20)
                         // so it is not drawn under the bar.
-                        CaptionPosition = MarkerKind == MarkerKinds.TopBar ? new Point(-10, -13) : CaptionPosition = new Point(-10, -20);
+                        CaptionPosition = MarkerKind == MarkerKinds.TopBar ? new Point(-10, -13) : new Point(-10, -20);
                         CaptionBrush = Brushes.WhiteSmoke;
                         this.Text = this.Text.ToLower();
                     }
@@ -779,37 +779,37 @@ namespace ZuneFramework.Forms
 
                 if (CloseButton)
                 {
-                    FakeButton BtnY = new FakeButton(this);
-                    BtnY.Size = new Size(11, 11);
-                    BtnY.Location = new Point(Width - 28, offTop);
-                    BtnY.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
-                    BtnY.DefaultImage = Resources.button_close; BtnY.HoverImage = Resources.button_close_hover;
-                    BtnY.Id = 1;
-                    FakeButtons.Add(BtnY);
+                    FakeButton BtnClose = new FakeButton(this);
+                    BtnClose.Size = new Size(11, 11);
+                    BtnClose.Location = new Point(Width - 28, offTop);
+                    BtnClose.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
+                    BtnClose.DefaultImage = Resources.button_close; BtnClose.HoverImage = Resources.button_close_hover;
+                    BtnClose.Id = 1;
+                    FakeButtons.Add(BtnClose);
                 }
 
                 if (MaximizeBox)
                 {
-                    FakeButton BtnB = new FakeButton(this);
-                    BtnB.Size = new Size(11, 11);
-                    BtnB.Location = new Point(Width - 48, offTop);
-                    BtnB.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
+                    FakeButton BtnMaximize = new FakeButton(this);
+                    BtnMaximize.Size = new Size(11, 11);
+                    BtnMaximize.Location = new Point(Width - 48, offTop);
+                    BtnMaximize.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
                     // The maximize image reflects the starting WindowState; OnMouseUp swaps it on
                     // each toggle.
-                    BtnB.DefaultImage = this.WindowState == FormWindowState.Maximized ? Resources.button_minmode : Resources.button_max; BtnB.HoverImage = this.WindowState == FormWindowState.Maximized ? Resources.button_minmode_hover : Resources.button_max_hover;
-                    BtnB.Id = 2;
-                    FakeButtons.Add(BtnB);
+                    BtnMaximize.DefaultImage = this.WindowState == FormWindowState.Maximized ? Resources.button_minmode : Resources.button_max; BtnMaximize.HoverImage = this.WindowState == FormWindowState.Maximized ? Resources.button_minmode_hover : Resources.button_max_hover;
+                    BtnMaximize.Id = 2;
+                    FakeButtons.Add(BtnMaximize);
                 }
 
                 if (MinimizeBox)
                 {
-                    FakeButton BtnC = new FakeButton(this);
-                    BtnC.Size = new Size(11, 11);
-                    BtnC.Location = new Point(Width - 68, offTop);
-                    BtnC.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
-                    BtnC.DefaultImage = Resources.button_iconize; BtnC.HoverImage = Resources.button_iconize_hover;
-                    BtnC.Id = 3;
-                    FakeButtons.Add(BtnC);
+                    FakeButton BtnMinimize = new FakeButton(this);
+                    BtnMinimize.Size = new Size(11, 11);
+                    BtnMinimize.Location = new Point(Width - 68, offTop);
+                    BtnMinimize.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
+                    BtnMinimize.DefaultImage = Resources.button_iconize; BtnMinimize.HoverImage = Resources.button_iconize_hover;
+                    BtnMinimize.Id = 3;
+                    FakeButtons.Add(BtnMinimize);
                 }
 
                 if (OptionsButton)
@@ -1192,9 +1192,7 @@ namespace ZuneFramework.Forms
 
                 if (BackgroundImage != null)
                 {
-                    // The arguments arrive as (width, height) against parameters named (height,
-                    // width). Each ratio still compares like with like, so the result is the same.
-                    float percent = FixedNumber(BackgroundImage.Width, BackgroundImage.Height, this.Width, this.Height);
+                    float percent = FixedNumber(BackgroundImage.Height, BackgroundImage.Width, this.Height, this.Width);
                     e.Graphics.DrawImage(BackgroundImage, new RectangleF(0.0f, 0.0f, BackgroundImage.Width * percent, BackgroundImage.Height * percent));
                 }
                 else

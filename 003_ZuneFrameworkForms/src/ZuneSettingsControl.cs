@@ -17,7 +17,7 @@ namespace ZuneFramework.Forms
 
 
         public event SettingPageChanging OnSettingPageChanging;
-        public event SettingPageChanging OnSettingPageChanged;
+        public event SettingPageChanged OnSettingPageChanged;
 
         private int selectedPageIndex = -1;
 

@@ -10,7 +10,7 @@ namespace ZuneFramework.Forms
     {
         private MetroTabPagesCollection items;
         public event TabPageChanging OnTabPageChanging;
-        public event TabPageChanging OnTabPageChanged;
+        public event TabPageChanged OnTabPageChanged;
 
         [Category("Appearance"), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), Browsable(false)]
         public System.Windows.Forms.Panel WorkingArea
