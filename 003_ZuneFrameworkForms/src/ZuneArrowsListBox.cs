@@ -329,13 +329,13 @@ namespace ZuneFramework.Forms
         /// </summary>
         void offsettimer_Tick(object sender, EventArgs e)
         {
-            bool willRe = false;
+            bool stillMoving = false;
             if (Offset != 0) {
                 // Integer math lets the offset reach 0: 24 gives 16, 10, 6, 4, 2, 1 and then 0.
                 Offset = (Offset*2) / 3;
 
                 Invalidate();
-                willRe = true;
+                stillMoving = true;
             }
             
             for (int i = 0; i < Items.Count; i++)
@@ -347,14 +347,14 @@ namespace ZuneFramework.Forms
                     if (item.Transparency > 254)
                         item.Transparency = 255;
 
-                    willRe = true;
+                    stillMoving = true;
                 }
                 // Each row is repainted on every tick, even a fully opaque one, while the timer
                 // runs.
                 InvalidateItem(i);
             }
 
-            if (!willRe)
+            if (!stillMoving)
                 offsettimer.Stop();
         }
 

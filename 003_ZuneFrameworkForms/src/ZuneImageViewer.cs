@@ -386,11 +386,10 @@ namespace ZuneFramework
 							}
 						}
 					}
-					float k = 0;
 					// k is the controls' opacity. When shown, k = 1 - transparency, so k rises 0→1
 					// as transparency decays. When hidden, k = transparency, so it falls 1→0. For
 					// example, transparency 0.25 gives k = 0.75 while shown and 0.25 while hiding.
-					k = ControlsStatus == 0 ? ControlsTransparency : 1 - ControlsTransparency;
+					float k = ControlsStatus == 0 ? ControlsTransparency : 1 - ControlsTransparency;
 					if ((ControlsStatus == 1) || (k > 0))
 					{
 						// The gradient covers the bottom 300 pixels behind the controls.
@@ -399,16 +398,16 @@ namespace ZuneFramework
 						var mp = new SharpDX.Point(mpp.X, mpp.Y);
 						if (rcBigArrow.Contains(mp))
 						{
-							RenderTarget2D.DrawBitmap(BigArrowHover, rcBigArrow, ((float)0.7) * k, BitmapInterpolationMode.Linear);
+							RenderTarget2D.DrawBitmap(BigArrowHover, rcBigArrow, 0.7f * k, BitmapInterpolationMode.Linear);
 							RenderTarget2D.DrawBitmap(BigArrow, rcBigArrow, 1f * k, BitmapInterpolationMode.Linear);
 							RenderTarget2D.DrawBitmap(BigArrowOnly, rcBigArrow, 1f * k, BitmapInterpolationMode.Linear);
 						}
 						else
 						{
-							RenderTarget2D.DrawBitmap(BigArrowHover, rcBigArrow, (float)0.6 * k, BitmapInterpolationMode.Linear);
-							RenderTarget2D.DrawBitmap(BigArrow, rcBigArrow, (float)0.8 * k, BitmapInterpolationMode.Linear);
+							RenderTarget2D.DrawBitmap(BigArrowHover, rcBigArrow, 0.6f * k, BitmapInterpolationMode.Linear);
+							RenderTarget2D.DrawBitmap(BigArrow, rcBigArrow, 0.8f * k, BitmapInterpolationMode.Linear);
 						}
-						var c = (float)0.6 * k;
+						var c = 0.6f * k;
 						var h = 1f * k;
 						if (rcPrev.Contains(mp))
 							RenderTarget2D.DrawBitmap(ControlCircle, rcPrev, h, BitmapInterpolationMode.Linear);
@@ -513,7 +512,7 @@ namespace ZuneFramework
 							// which holds for a 32bpp lock.
 							byte[] tmpBytes = new byte[bitmap.Height * stride];
 							System.Runtime.InteropServices.Marshal.Copy(bitmapData.Scan0, tmpBytes, 0, tmpBytes.Length);
-							const int szstr = 4;
+							const int bytesPerPixel = 4;
 							int bmpw = bitmap.Width;
 							// Swapping bytes 0 and 2 turns each B,G,R,A pixel into R,G,B,A. Each
 							// row touches only its own bytes, so the parallel rows never overlap.
@@ -522,7 +521,7 @@ namespace ZuneFramework
 								{
 									for (var x = 0; x < bmpw; ++x)
 									{
-										var offset = y * stride + (x * szstr);
+										var offset = y * stride + (x * bytesPerPixel);
 										var t = tmpBytes[offset];
 										tmpBytes[offset] = tmpBytes[offset + 2];
 										tmpBytes[offset + 2] = t;
@@ -1220,14 +1219,14 @@ namespace ZuneFramework
                                         {
                                             byte[] tmpBytes = new byte[bitmap.Height * stride];
                                             System.Runtime.InteropServices.Marshal.Copy(bitmapData.Scan0, tmpBytes, 0, tmpBytes.Length);
-                                            const int szstr = 4;
+                                            const int bytesPerPixel = 4;
                                             int bmpw = bitmap.Width;
                                             Parallel.For(0, bitmap.Height,
                                                 (y) =>
                                                 {
                                                     for (var x = 0; x < bmpw; ++x)
                                                     {
-                                                        var offset = y * stride + (x * szstr);
+                                                        var offset = y * stride + (x * bytesPerPixel);
                                                         var t = tmpBytes[offset];
                                                         tmpBytes[offset] = tmpBytes[offset + 2];
                                                         tmpBytes[offset + 2] = t;

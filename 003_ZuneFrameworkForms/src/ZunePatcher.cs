@@ -132,9 +132,9 @@ namespace ZuneFramework.Forms
 
             // A random start column of 2..5 and row of 0..3, so each run shows a different slice
             // of the pattern.
-            int get_x = 2 + rnd.Next(4);
-            int get_y = rnd.Next(4);
-            int tmp_Get = get_x;
+            int patternX = 2 + rnd.Next(4);
+            int patternY = rnd.Next(4);
+            int startPatternX = patternX;
             for (int y = 0; y < 22; y++)
             {
                 for (int x = 0; x < 40; x++)
@@ -156,7 +156,7 @@ namespace ZuneFramework.Forms
                     {
                         // For -1 the stamping loops do nothing and the cell itself becomes -1, so
                         // no tile starts here.
-                        int sz = BaseGrid[get_x, get_y];
+                        int sz = BaseGrid[patternX, patternY];
                         for (int y2 = 0; y2 < sz; y2++)
                         {
                             for (int x2 = 0; x2 < sz; x2++)
@@ -171,12 +171,12 @@ namespace ZuneFramework.Forms
                         // Only the top-left cell keeps the size; the rest of the square stays -1.
                         DisplayGrid[x, y] = sz;
                     }
-                    get_x++;
-                    if (get_x >= 12) get_x = 0;
+                    patternX++;
+                    if (patternX >= 12) patternX = 0;
                 }
-                get_y++;
-                get_x = tmp_Get;
-                if (get_y >= 10) get_y = 0;
+                patternY++;
+                patternX = startPatternX;
+                if (patternY >= 10) patternY = 0;
             }
 
             SysMin = LoadFromBitmap(RenderTarget2D, Properties.Resources.button_minmode_white);
@@ -255,14 +255,14 @@ namespace ZuneFramework.Forms
 
                     byte[] pixels = new byte[bitmap.Height * stride];
                     Marshal.Copy(bitmapData.Scan0, pixels, 0, pixels.Length);
-                    int szstr = 4;
+                    int bytesPerPixel = 4;
                     int bmpw = bitmap.Width;
                     // Swaps R and B per pixel; rows are independent, so they run in parallel.
                     System.Threading.Tasks.Parallel.For(0, bitmap.Height, (y) =>
                     {
                         for (int x = 0; x < bmpw; x++)
                         {
-                            int idx = y * stride + x*szstr;
+                            int idx = y * stride + x*bytesPerPixel;
                             byte tb = pixels[idx + 0];
                             pixels[idx + 0] = pixels[idx + 2];
                             pixels[idx + 2] = tb;
@@ -455,53 +455,53 @@ namespace ZuneFramework.Forms
                     // move takes about 198 ticks, roughly 10 s. New targets are picked only after
                     // a tick in which no channel moved; a channel within one step of its target
                     // counts as there.
-                    float clr_d = 0.004f;
+                    float colorStep = 0.004f;
                     bNewCountNeed = true;
                     for (int z = 0; z < 4; z++)
                     {
                         // Color4 is a struct, so these writes go straight into the array element;
                         // copying it to a local first would lose them.
-                        if (Edges[z].Alpha > WannabeEdges[z].Alpha + clr_d)
+                        if (Edges[z].Alpha > WannabeEdges[z].Alpha + colorStep)
                         {
-                            Edges[z].Alpha -= clr_d;
+                            Edges[z].Alpha -= colorStep;
                             bNewCountNeed = false;
                         }
-                        if (Edges[z].Red > WannabeEdges[z].Red + clr_d)
+                        if (Edges[z].Red > WannabeEdges[z].Red + colorStep)
                         {
-                            Edges[z].Red -= clr_d;
+                            Edges[z].Red -= colorStep;
                             bNewCountNeed = false;
                         }
-                        if (Edges[z].Green > WannabeEdges[z].Green + clr_d)
+                        if (Edges[z].Green > WannabeEdges[z].Green + colorStep)
                         {
-                            Edges[z].Green -= clr_d;
+                            Edges[z].Green -= colorStep;
                             bNewCountNeed = false;
                         }
-                        if (Edges[z].Blue > WannabeEdges[z].Blue + clr_d)
+                        if (Edges[z].Blue > WannabeEdges[z].Blue + colorStep)
                         {
-                            Edges[z].Blue -= clr_d;
+                            Edges[z].Blue -= colorStep;
                             bNewCountNeed = false;
                         }
 
 
 
-                        if (Edges[z].Alpha < WannabeEdges[z].Alpha - clr_d)
+                        if (Edges[z].Alpha < WannabeEdges[z].Alpha - colorStep)
                         {
-                            Edges[z].Alpha += clr_d;
+                            Edges[z].Alpha += colorStep;
                             bNewCountNeed = false;
                         }
-                        if (Edges[z].Red < WannabeEdges[z].Red - clr_d)
+                        if (Edges[z].Red < WannabeEdges[z].Red - colorStep)
                         {
-                            Edges[z].Red += clr_d;
+                            Edges[z].Red += colorStep;
                             bNewCountNeed = false;
                         }
-                        if (Edges[z].Green < WannabeEdges[z].Green - clr_d)
+                        if (Edges[z].Green < WannabeEdges[z].Green - colorStep)
                         {
-                            Edges[z].Green += clr_d;
+                            Edges[z].Green += colorStep;
                             bNewCountNeed = false;
                         }
-                        if (Edges[z].Blue < WannabeEdges[z].Blue - clr_d)
+                        if (Edges[z].Blue < WannabeEdges[z].Blue - colorStep)
                         {
-                            Edges[z].Blue += clr_d;
+                            Edges[z].Blue += colorStep;
                             bNewCountNeed = false;
                         }
                     }
@@ -939,44 +939,44 @@ namespace ZuneFramework.Forms
                 if (ControlsStatus==1 || ctrlOp>0)
                 {
                     var pt = this.PointToClient(System.Windows.Forms.Control.MousePosition);
-                    SharpDX.Point gptss = new SharpDX.Point(pt.X,pt.Y);
+                    SharpDX.Point mouse = new SharpDX.Point(pt.X,pt.Y);
 
                     // Idle buttons are drawn at 60% of the current fade and hovered buttons at
                     // full.
-                    var _o = 0.6f;
-                    var _d = 1f;
+                    var idleOpacity = 0.6f;
+                    var hoverOpacity = 1f;
 
-                    _o = _o*ctrlOp;
-                    _d = _d*ctrlOp;
+                    idleOpacity = idleOpacity*ctrlOp;
+                    hoverOpacity = hoverOpacity*ctrlOp;
 
-                    if (rcSysMin.Contains(gptss))
+                    if (rcSysMin.Contains(mouse))
                     {
-                        RenderTarget2D.DrawBitmap(SysIcoH, rcSysMin, _d, BitmapInterpolationMode.Linear);
+                        RenderTarget2D.DrawBitmap(SysIcoH, rcSysMin, hoverOpacity, BitmapInterpolationMode.Linear);
                     }
                     else
                     {
-                        RenderTarget2D.DrawBitmap(SysIco, rcSysMin, _o, BitmapInterpolationMode.Linear);
+                        RenderTarget2D.DrawBitmap(SysIco, rcSysMin, idleOpacity, BitmapInterpolationMode.Linear);
                     }
 
-                    if (rcSysClose.Contains(gptss))
+                    if (rcSysClose.Contains(mouse))
                     {
-                        RenderTarget2D.DrawBitmap(SysCloseH, rcSysClose, _d, BitmapInterpolationMode.Linear);
+                        RenderTarget2D.DrawBitmap(SysCloseH, rcSysClose, hoverOpacity, BitmapInterpolationMode.Linear);
                     }
                     else
                     {
-                        RenderTarget2D.DrawBitmap(SysClose, rcSysClose, _o, BitmapInterpolationMode.Linear);
+                        RenderTarget2D.DrawBitmap(SysClose, rcSysClose, idleOpacity, BitmapInterpolationMode.Linear);
                     }
 
 
-                    if (rcSysMax.Contains(gptss))
+                    if (rcSysMax.Contains(mouse))
                     {
                         // While full screen, the middle button shows the SysMin art instead of
                         // SysMax.
-                        RenderTarget2D.DrawBitmap(FullScreen ? SysMinH : SysMaxH, rcSysMax, _d, BitmapInterpolationMode.Linear);
+                        RenderTarget2D.DrawBitmap(FullScreen ? SysMinH : SysMaxH, rcSysMax, hoverOpacity, BitmapInterpolationMode.Linear);
                     }
                     else
                     {
-                        RenderTarget2D.DrawBitmap(FullScreen ? SysMin : SysMax, rcSysMax, _o, BitmapInterpolationMode.Linear);
+                        RenderTarget2D.DrawBitmap(FullScreen ? SysMin : SysMax, rcSysMax, idleOpacity, BitmapInterpolationMode.Linear);
                     }
 
 
@@ -1112,19 +1112,19 @@ namespace ZuneFramework.Forms
         }
         protected override void OnMouseUp(MouseEventArgs e)
         {
-            SharpDX.Point gptss = new SharpDX.Point(e.X, e.Y);
-            if (rcSysClose.Contains(gptss))
+            SharpDX.Point mouse = new SharpDX.Point(e.X, e.Y);
+            if (rcSysClose.Contains(mouse))
             {
                 // CloseViewer disposes this control, so the method returns at once.
                 CloseViewer();
                 return;
             }
-            if (rcSysMin.Contains(gptss))
+            if (rcSysMin.Contains(mouse))
             {
                 ParentForm.WindowState = FormWindowState.Minimized;
                 return;
             }
-            if (rcSysMax.Contains(gptss))
+            if (rcSysMax.Contains(mouse))
             {
                 FullScreen = !FullScreen;
                 return;
@@ -1459,7 +1459,7 @@ namespace ZuneFramework.Forms
 
                                         byte[] pixels = new byte[destImage.Height*this.stride];
                                         Marshal.Copy(bitmapData.Scan0, pixels, 0, pixels.Length);
-                                        int szstr = 4;
+                                        int bytesPerPixel = 4;
                                         int bmpw = destImage.Width;
                                         // Turns the GDI+ byte order B,G,R,A into R,G,B,A for
                                         // R8G8B8A8. Rows touch disjoint bytes, so they run in
@@ -1469,7 +1469,7 @@ namespace ZuneFramework.Forms
                                         {
                                             for (int x = 0; x < bmpw; x++)
                                             {
-                                                int idx = y*this.stride + x*szstr;
+                                                int idx = y*this.stride + x*bytesPerPixel;
                                                 byte tb = pixels[idx + 0];
                                                 pixels[idx + 0] = pixels[idx + 2];
                                                 pixels[idx + 2] = tb;

@@ -226,12 +226,12 @@ namespace ZuneFramework.Forms
 
         void offsettimer_Tick(object sender, EventArgs e)
         {
-            bool anymore = false;
+            bool stillMoving = false;
 			if (this.Offset != 0) {
 				// Integer decay: 24, 16, 10, 6, 4, 2, 1, 0, which is seven ticks.
 				this.Offset = this.Offset * 2 / 3;
 				this.Invalidate();
-				anymore = true;
+				stillMoving = true;
 			}
 			for (int i = 0; i < this.Items.Count; i++) {
 				ZuneSettingPage page = this.Items[i];
@@ -240,13 +240,13 @@ namespace ZuneFramework.Forms
 					page.Transparency += 25;
 					if (page.Transparency > 254) 
 						page.Transparency = 255;
-					anymore = true;
+					stillMoving = true;
 				}
 				// Every row is repainted on each tick until the timer stops.
 				this.InvalidateItem(i);
 			}
 			// The timer stops only when the offset is 0 and every page is opaque.
-			if (!anymore)
+			if (!stillMoving)
 				this.offsettimer.Stop();
 		}
 

@@ -271,14 +271,14 @@ namespace ZuneFramework.Forms
                 float nt = 10;
                 if (MapDrawing != null && MapDrawing.Items.Count > 0)
                 {
-                    float miy = MapDrawing.Location.Y;
-                    float mix = MapDrawing.Location.X;
+                    float viewTop = MapDrawing.Location.Y;
+                    float viewLeft = MapDrawing.Location.X;
                     // The visible map rectangle is Location plus the client extent divided by
                     // Zoom. At zoom 2, a width of 800 px covers 400 map units.
-                    float may = MapDrawing.Location.X + Width / MapDrawing.Zoom;
-                    float tay = MapDrawing.Location.Y + Height / MapDrawing.Zoom;
+                    float viewRight = MapDrawing.Location.X + Width / MapDrawing.Zoom;
+                    float viewBottom = MapDrawing.Location.Y + Height / MapDrawing.Zoom;
 
-                    RectangleF rct = RectangleF.FromLTRB(mix, miy, may, tay);
+                    RectangleF rct = RectangleF.FromLTRB(viewLeft, viewTop, viewRight, viewBottom);
                     var points = new List<SharpDX.Mathematics.Interop.RawVector2>();
                     points.Capacity = 20000;
                     Random rndSample = new Random();
@@ -312,8 +312,8 @@ namespace ZuneFramework.Forms
                                                         {
                                                             // Map to screen is (map - Location) * Zoom. Example:
                                                             // X 150, Location.X 100, Zoom 2 gives 100 px.
-                                                            float mx = (part.Points[i].X - mix) * MapDrawing.Zoom;
-                                                            float my = (part.Points[i].Y - miy) * MapDrawing.Zoom;
+                                                            float mx = (part.Points[i].X - viewLeft) * MapDrawing.Zoom;
+                                                            float my = (part.Points[i].Y - viewTop) * MapDrawing.Zoom;
 
                                                             int imx = (int)mx, imy = (int)my;
                                                             // Thins vertices in screen space. A vertex is kept
@@ -387,8 +387,8 @@ namespace ZuneFramework.Forms
                                         // are 0-based.
                                         if (layer.FieldIndex >= 0 && shape.Bounds.Width * MapDrawing.Zoom > 100)
                                         {
-                                            float mx = (shape.Center.X - mix) * MapDrawing.Zoom;
-                                            float my = (shape.Center.Y - miy) * MapDrawing.Zoom;
+                                            float mx = (shape.Center.X - viewLeft) * MapDrawing.Zoom;
+                                            float my = (shape.Center.Y - viewTop) * MapDrawing.Zoom;
                                             var rc = new SharpDX.RectangleF(mx - 50, my - 50, 100, 100);
                                             string txt = string.Format("{0}", layer.Table.Rows[shape.RecordNumber - 1][layer.FieldIndex]);
                                             RenderTarget2D.DrawText(txt, ShapesText, rc, clrBlack);
@@ -434,11 +434,11 @@ namespace ZuneFramework.Forms
 
                     foreach (var sp in SpecialItems)
                     {
-                        float mx = (sp.Location.X - mix) * MapDrawing.Zoom;
+                        float mx = (sp.Location.X - viewLeft) * MapDrawing.Zoom;
                         // The Y of a special item is negated before the transform, which shape
                         // vertices are not. The dot is a radius-9 circle centred 4 px up and left
                         // of the mapped point.
-                        float my = (-sp.Location.Y - miy) * MapDrawing.Zoom;
+                        float my = (-sp.Location.Y - viewTop) * MapDrawing.Zoom;
                         fill.Color = FromColor(sp.Color);
                         var rct1 = new Ellipse(new Vector2(mx - 4, my - 4), 9, 9);
                         RenderTarget2D.FillEllipse(rct1, fill);
