@@ -527,9 +527,9 @@ namespace ZuneFramework.Forms
                     var blueincrement = bUseOnlyAlpha ? 0 : (from.B - to.B) / steps;
                     var alphaincrement = (from.A - to.A) / steps;
 
-                    var fl = new Font("Segoe UI", 12, FontStyle.Regular, GraphicsUnit.Pixel);
-                    var fl2 = new Font("Segoe UI Semibold", 16, FontStyle.Regular, GraphicsUnit.Pixel);
-                    var s = TextRenderer.MeasureText(Table.Columns[ColorArrayFieldIndex].ColumnName, fl2);
+                    var valueFont = new Font("Segoe UI", 12, FontStyle.Regular, GraphicsUnit.Pixel);
+                    var titleFont = new Font("Segoe UI Semibold", 16, FontStyle.Regular, GraphicsUnit.Pixel);
+                    var s = TextRenderer.MeasureText(Table.Columns[ColorArrayFieldIndex].ColumnName, titleFont);
                     MaxLabelWidth = Math.Max(MaxLabelWidth, s.Width);
                     for (int i = 0; i < steps; i++)
                     {
@@ -542,11 +542,11 @@ namespace ZuneFramework.Forms
                         ColorValues.Add(it);
                         // The legend width is the widest of the column title, measured in the
                         // larger font, and each bucket value in "n" format.
-                        s = TextRenderer.MeasureText($"{it.Value:n}", fl);
+                        s = TextRenderer.MeasureText($"{it.Value:n}", valueFont);
                         MaxLabelWidth = Math.Max(MaxLabelWidth, s.Width);
                     }
-                    fl.Dispose();
-                    fl2.Dispose();
+                    valueFont.Dispose();
+                    titleFont.Dispose();
                     UseColorArray = true;
                 }
             }

@@ -1068,9 +1068,9 @@ namespace ZuneFramework.Forms
         {
             get
             {
-                int ColsInPage = ClientWidth / ItemsPadWidth;
-                if (ColsInPage <= 0) return 1;
-                return ColsInPage;
+                int columns = ClientWidth / ItemsPadWidth;
+                if (columns <= 0) return 1;
+                return columns;
             }
         }
 
@@ -1082,9 +1082,9 @@ namespace ZuneFramework.Forms
         {
             get
             {
-                int RowsInPage = ClientHeight / ItemsPadHeight;
-                if (RowsInPage <= 0) return 1;
-                return RowsInPage;
+                int rows = ClientHeight / ItemsPadHeight;
+                if (rows <= 0) return 1;
+                return rows;
             }
         }
 
@@ -1482,12 +1482,12 @@ FontStyle.Regular, GraphicsUnit.Point, ((byte)(0))))
             if (bars == ScrollBarsValues.Horizontal)
             {
                 int firstitem = FirstPartialVisibleItem;
-                int yoffset = (FirstPartialVisibleItem / RowsInPage) * ItemsPadWidth - ScrollValue + Padding.Top;
+                int xoffset = (FirstPartialVisibleItem / RowsInPage) * ItemsPadWidth - ScrollValue + Padding.Top;
 
-                int xx = (py + Padding.Top) / ItemsPadHeight;
-                int yy = (px - yoffset) / ItemsPadWidth;
+                int row = (py + Padding.Top) / ItemsPadHeight;
+                int column = (px - xoffset) / ItemsPadWidth;
 
-                int idx = firstitem + yy * RowsInPage + xx;
+                int idx = firstitem + column * RowsInPage + row;
 
                 if (idx < 0) return -1;
                 if (idx >= Items.Count) return -1;
@@ -1505,9 +1505,9 @@ FontStyle.Regular, GraphicsUnit.Point, ((byte)(0))))
             {
                 int firstitem = FirstPartialVisibleItem;
                 int yoffset = (FirstPartialVisibleItem / ColumnsInPage) * ItemsPadHeight - ScrollValue + Padding.Top;
-                int xx = (px + Padding.Left) / ItemsPadWidth;
-                int yy = (py - yoffset) / ItemsPadHeight;
-                int idx = firstitem + yy * ColumnsInPage + xx;
+                int column = (px + Padding.Left) / ItemsPadWidth;
+                int row = (py - yoffset) / ItemsPadHeight;
+                int idx = firstitem + row * ColumnsInPage + column;
                 if (idx < 0) return -1;
                 if (idx >= Items.Count) return -1;
 
