@@ -490,13 +490,7 @@ namespace Vizier_XML
                 {
                     components.Dispose();
                 }
-                if (MainWindow != null)
-                    MainWindow = null; 
-                if (MainWindow != null)
-                {
-                    MainWindow.Dispose();
-                    MainWindow = null;
-                }
+                MainWindow = null;
             }
             base.Dispose(disposing);
         }
